@@ -243,7 +243,7 @@ namespace ZMonitor
             }
 
             // save monitor data
-            ReadOnlyCollection<DeviceRegister> regList = dev.GetLogDataEntryRegisterList();
+            ReadOnlyCollection<DeviceRegister> regList = dev.GetLogDataEntryRegisterList().ToList().AsReadOnly();
             foreach(DeviceRegister reg in regList)
             {
                 // Only registers with at least one log entry are written. The h, d, w and m groups

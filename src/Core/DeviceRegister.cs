@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using System.ComponentModel;
 using ZMonitor.Logger;
-using common;
 
 namespace ZMonitor.Core
 {

@@ -1,5 +1,4 @@
 using System.Windows.Forms;
-using ZMonitor.GenericDevice;
 
 namespace ZMonitor.Core
 {

@@ -306,16 +306,16 @@ namespace ZMonitor.Logger
 						if (sensorValid.ValueAsBool == false)
 						{
 							sb.AppendFormat("\r\nDEVICE {0}", zbd.Description);
-							if (zbd.CanCheckValidity)
+							if (((ZBConnectionDevice)zbd).CanCheckValidity)
 							{
-								zbd.CanCheckValidity = false;
+								((ZBConnectionDevice)zbd).CanCheckValidity = false;
 								found = true;
 							}
 						}
 						else
 						{
-							if (!zbd.CanCheckValidity)
-								zbd.CanCheckValidity = true;
+							if (!((ZBConnectionDevice)zbd).CanCheckValidity)
+								((ZBConnectionDevice)zbd).CanCheckValidity = true;
 						}
 					}
 				}

@@ -482,4 +482,32 @@ namespace ZMonitor.Logger
             get { return ((MailContentConfigElement)base["Message3"]); }
         }
     }
+
+    class MailContentConfigElement : ConfigurationElement
+    {
+        public MailContentConfigElement()
+        {
+        }
+
+        [ConfigurationProperty("Name", IsRequired = false, DefaultValue = "")]
+        public string Name
+        {
+            get { return ((string)base["Name"]); }
+            set { base["Name"] = value; }
+        }
+
+        [ConfigurationProperty("Subject", IsRequired = false, DefaultValue = "")]
+        public string Subject
+        {
+            get { return ((string)base["Subject"]); }
+            set { base["Subject"] = value; }
+        }
+
+        [ConfigurationProperty("Text", IsRequired = false, DefaultValue = "")]
+        public string Text
+        {
+            get { return ((string)base["Text"]); }
+            set { base["Text"] = value; }
+        }
+    }
 }

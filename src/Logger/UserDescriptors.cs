@@ -146,4 +146,42 @@ namespace ZMonitor.Logger
 			}
 		}
 	};
+
+	/// <summary>
+	/// User descriptor: name, e-mail address and level
+	/// </summary>
+	internal class UserDescriptorElement : ConfigurationElement
+	{
+		public UserDescriptorElement()
+		{
+		}
+
+		public UserDescriptorElement(string name, string email, int level)
+		{
+			Name = name;
+			Email = email;
+			Level = level;
+		}
+
+		[ConfigurationProperty("Name", IsRequired = true, IsKey = true, DefaultValue = "")]
+		public string Name
+		{
+			get { return (string)base["Name"]; }
+			set { base["Name"] = value; }
+		}
+
+		[ConfigurationProperty("Email", IsRequired = false, DefaultValue = "")]
+		public string Email
+		{
+			get { return (string)base["Email"]; }
+			set { base["Email"] = value; }
+		}
+
+		[ConfigurationProperty("Level", IsRequired = false, DefaultValue = 0)]
+		public int Level
+		{
+			get { return (int)base["Level"]; }
+			set { base["Level"] = value; }
+		}
+	};
 }
