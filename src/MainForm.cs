@@ -636,7 +636,7 @@ namespace ZMonitor
 			{
 				case "GET_NETWORK":
 					ZBNetworkSettings set1;
-					if(ZBCommUtility.GetNetworkSettings(device,out set1)==ProtocolCommResult.COMM_SUCCESS) 
+					if(ZBCommUtility.GetNetworkSettings(device,out set1)==Result.SUCCESS) 
 					{
 						DeviceNetworkSetForm nfrm=new DeviceNetworkSetForm(true,set1);
 						nfrm.ShowDialog(this);
@@ -646,7 +646,7 @@ namespace ZMonitor
 					ZBNetworkSettings set;
 					// Current settings are read first so the dialog starts from them. Nothing is
 					// sent unless that read succeeds.
-					if(ZBCommUtility.GetNetworkSettings(device,out set)==ProtocolCommResult.COMM_SUCCESS) 
+					if(ZBCommUtility.GetNetworkSettings(device,out set)==Result.SUCCESS) 
 					{
 						DeviceNetworkSetForm nfrm=new DeviceNetworkSetForm(false,set);
 						DialogResult res2= nfrm.ShowDialog(this);
