@@ -144,7 +144,7 @@ namespace ZMonitor.Logger
 
             DataTable dataSource = new DataTable();
             dataSource.Columns.Add("Text", typeof(string));
-            dataSource.Columns.Add("Value", typeof(DataMonitor.DISPLAY_MONITOR_TIME_PERIOD));
+            dataSource.Columns.Add("Value", typeof(object)); // Mono stores an enum-typed column as int, which SelectedValue = period then misses.
 
             dataSource.Rows.Add(LanguageManager.Get("MSG_MONITOR_PERIOD_H"), DataMonitor.DISPLAY_MONITOR_TIME_PERIOD.HOUR);
             dataSource.Rows.Add(LanguageManager.Get("MSG_MONITOR_PERIOD_D"), DataMonitor.DISPLAY_MONITOR_TIME_PERIOD.DAY);
