@@ -32,8 +32,16 @@ namespace ZMonitor.Logger
         private static void Tick(object state)
         {
             DateTimeEventHandler handler = TimerEvent;
-            if (handler != null)
-                handler();
+            try
+            {
+                if (handler != null)
+                    handler();
+            }
+            catch (Exception ex)
+            {
+                // a timer thread must not end the program
+                DataMonitor.WriteDebugFile("Timer event: " + ex.Message);
+            }
         }
     }
 }
