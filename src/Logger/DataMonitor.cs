@@ -185,8 +185,9 @@ namespace ZMonitor.Logger
 			WriteDebugFile("Start data logger [append = " + (append ? "true" : "false") + ", file=" + filename + "]");
 			
 			// Appending keeps the samples already in memory; the table is rebuilt only for a fresh
-			// start or before any column exists.
-			if (!append || dataTable.Columns.Count == 0)
+			// start, before any column exists or when the columns no longer follow the entries
+			// (changed in a parameters window before the start dialog).
+			if (!append || dataTable.Columns.Count == 0 || !dataTable.Columns.Cast<DataColumn>().Skip(1).Select(c => c.ColumnName).SequenceEqual(DataEntriesNameList))
 			{
                 Reset();
 

@@ -81,6 +81,8 @@ namespace ZMonitor.Logger
 
         public void SendEmail(List<string> users, string kind, string text, string attachment, EventsManagerCallback callback)
         {
+            // Files are read when the send is asked for: the caller deletes a file once one send of it succeeded.
+            byte[] data = attachment != null ? File.ReadAllBytes(attachment) : null;
             Run("E-mail " + kind, callback, delegate
             {
                 MailConfig mc = ConfigManager.EmailConfig;
@@ -100,7 +102,7 @@ namespace ZMonitor.Logger
                     msg.Subject = string.IsNullOrEmpty(content.subject) ? kind : content.subject;
                     msg.Body = (content.body ?? "") + "\r\n" + text;
                     if (attachment != null)
-                        msg.Attachments.Add(new Attachment(attachment));
+                        msg.Attachments.Add(new Attachment(new MemoryStream(data), Path.GetFileName(attachment)));
                     SmtpClient client = new SmtpClient(mc.server, mc.port);
                     client.EnableSsl = mc.ssl;
                     if (!string.IsNullOrEmpty(mc.user))
@@ -113,6 +115,7 @@ namespace ZMonitor.Logger
 
         public void SendFtp(string file, EventsManagerCallback callback)
         {
+            byte[] data = File.ReadAllBytes(file);
             Run("FTP " + file, callback, delegate
             {
                 FtpConfig fc = ConfigManager.FtpConfig;
@@ -122,7 +125,6 @@ namespace ZMonitor.Logger
                 req.Method = WebRequestMethods.Ftp.UploadFile;
                 req.Credentials = new NetworkCredential(fc.user, fc.password);
                 req.UseBinary = true;
-                byte[] data = File.ReadAllBytes(file);
                 using (Stream s = req.GetRequestStream())
                     s.Write(data, 0, data.Length);
                 using (FtpWebResponse resp = (FtpWebResponse)req.GetResponse())

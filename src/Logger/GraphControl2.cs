@@ -116,7 +116,7 @@ namespace ZMonitor.Logger
                         {
                             float py = plot.Bottom - plot.Height * i / 4f;
                             g.DrawLine(pen, axis_x - 4, py, axis_x, py);
-                            g.DrawString((y0 + (y1 - y0) * i / 4).ToString("G4"), Font, brush, new RectangleF(axis_x - AxisWidth, py - 8, AxisWidth - 5, 16), right);
+                            g.DrawString((y0 + (y1 - y0) * i / 4).ToString("G6"), Font, brush, new RectangleF(axis_x - AxisWidth, py - 8, AxisWidth - 5, 16), right);
                         }
                         axis_x -= AxisWidth;
                     }
