@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 using ZMonitor.Core;
@@ -134,9 +133,9 @@ namespace ZMonitor.Tests
             string file = TempFile(".csv");
             try
             {
-                Start(file, 7);
+                Start(file, 3600);
                 Assert.True(UI.Get<System.Windows.Forms.Timer>(form, "timerLog").Enabled);
-                Assert.Equal(7000, UI.Get<System.Windows.Forms.Timer>(form, "timerLog").Interval);
+                Assert.Equal(3600000, UI.Get<System.Windows.Forms.Timer>(form, "timerLog").Interval);
                 Assert.False(Tool("toolStripButtonMonitorPlay").Enabled);
                 WaitRows(1);
                 UI.Click(form, "timerLog_Tick");
@@ -317,7 +316,7 @@ namespace ZMonitor.Tests
                 Assert.Contains(": OK", line("E-mail Sensor Fault"));
                 Assert.Contains(": OK", line("E-mail Timed"));
                 string upload = line("FTP ");
-                Assert.True(upload.Contains(": OK"), upload);
+                Assert.Contains(": OK", upload);
                 string smtp = File.ReadAllText("/tmp/zmonitor-smtp.log");
                 Assert.Contains(name + ": 215 [ - 100]", smtp);
                 Assert.Contains("DEVICE " + end.Description, smtp);
