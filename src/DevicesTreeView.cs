@@ -466,8 +466,8 @@ namespace ZMonitor
         /// <summary>
         /// Builds the tree while Traverse walks the devices. The field node holds the parent of the
         /// most recently added device, and node_level holds that parent's depth. A level one step
-        /// deeper than expected descends into the last added node. A level equal to node_level
-        /// climbs back one step. Only a device at node_level + 1 is then added under node.
+        /// deeper than expected descends into the last added node. A level at or above node_level
+        /// climbs back to that level's parent. Only a device at node_level + 1 is then added under node.
         /// </summary>
         void TraversAddNode(TreeNode<ZBDevice> d, int level)
         {
@@ -477,7 +477,7 @@ namespace ZMonitor
                 node = node.Nodes[node.Nodes.Count - 1];
                 node_level++;
             }
-            else if (level == node_level)
+            else while (level <= node_level)
             {
                 node = node.Parent;
                 node_level--;

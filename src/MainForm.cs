@@ -423,6 +423,9 @@ namespace ZMonitor
 					f.Close();
 				}  
 			}
+			// No device window is left: the device commands and the connection status clear.
+			UpdateToolStrip();
+			UpdateConnectionStatus();
 			//Cancella l'albero dei devices
 			this.treeRoot.ClearProject(LanguageManager.Get("MSG_MENU_FILE_NEW"));
 			// Root is reassigned after every clear or import, so the view picks up the reloaded
@@ -717,6 +720,10 @@ namespace ZMonitor
 			
 			if(this.dataTreeView!=null)
 				this.dataTreeView.UpdateTextUI();
+			this.treeView.UpdateTextUI();
+			// The monitor item's key is the start text; while logging it offers stop.
+			if(this.dataMonitorManager!=null && this.dataMonitorManager.IsRunning)
+				this.mSGTOOLLOGSTARTToolStripMenuItem.Text=LanguageManager.Get("MSG_MENU_MONITOR_STOP");
 			
 			// Only MdiChildren[0] is visited. Each cast below fails silently except the one
 			// matching the open form's type.

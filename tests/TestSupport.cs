@@ -153,8 +153,9 @@ namespace ZMonitor.Tests
             Expect("DialogForm", f =>
             {
                 FileDialog d = (FileDialog)f.GetType().GetFields(Any).First(x => typeof(CommonDialog).IsAssignableFrom(x.FieldType)).GetValue(f);
-                Get<ComboBox>(d, "fileNameComboBox").Text = file;
-                Get<Button>(d, "openSaveButton").PerformClick();
+                // The controls are private fields of FileDialog, which GetType() of the subclass does not list.
+                ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", Any).GetValue(d)).Text = file;
+                ((Button)typeof(FileDialog).GetField("openSaveButton", Any).GetValue(d)).PerformClick();
             });
         }
     }
