@@ -19,6 +19,7 @@ namespace ZMonitor
         private DeviceDescriptor[] devices;
         private DeviceDescriptor gateway_desc;
         private string project_name;
+        private ProjectRoot root;
         private string xml_configuration;
 
         public AutoAddDevicesForm(DeviceDescriptor[] devices, ProjectRoot root)
@@ -26,6 +27,7 @@ namespace ZMonitor
             InitializeComponent();
             this.devices = devices ?? new DeviceDescriptor[0];
             project_name = root.Name;
+            this.root = root;
             // The gateway searched is the serial one; its configuration gives the port settings.
             gateway_desc = this.devices.FirstOrDefault(x => x.DeviceType == (int)DeviceType.GATEWAY_INDUSTRIAL_RTU
                                                             && x.ConnectionType == DeviceConnectionType.MODBUS_RTU);
@@ -83,7 +85,21 @@ namespace ZMonitor
                 buttonOK.Enabled = false;
                 buttonScan.Enabled = false;
                 textBoxLog.Clear();
-                Thread t = new Thread(() => Scan(conn, from, to));
+                // A serial port has one user: the project's gateways on it let it go for the scan and
+                // take it back after.
+                ZBCommGateway[] held = root.Flatten().Where(d => d.Comm != null && d.Comm.DriverOwner && d.Comm.Driver.Connected
+                    && d.Comm.Driver.ConnectionConfig is SerialCommConfig && ((SerialCommConfig)d.Comm.Driver.ConnectionConfig).PortName == port)
+                    .Select(d => d.Comm.Driver).ToArray();
+                foreach (ZBCommGateway g in held)
+                    g.Disconnect();
+                SynchronizationContext ui = SynchronizationContext.Current;
+                Thread t = new Thread(() =>
+                {
+                    Scan(conn, from, to);
+                    // Connect runs on the UI thread, whose context the gateway's worker posts to.
+                    if (held.Length > 0)
+                        ui.Post(x => { foreach (ZBCommGateway g in held) g.Connect(); }, null);
+                });
                 t.IsBackground = true;
                 t.Start();
                 return;
