@@ -369,6 +369,7 @@ namespace ZMonitor
 				this.toolStripButtonCmdDisassociate.Visible=false;
 				this.toolStripLabelSelectedDevice.Visible=false;
 				this.toolStripLabelSelectedDevice.Text="";
+				this.toolStripDropDownButton1.Visible=false;
 			}
 		}
 		
@@ -565,6 +566,8 @@ namespace ZMonitor
 						}  
 					}
 					treeView.RemoveSelectedDevice();
+					UpdateConnectionStatus();
+					UpdateToolStrip();
 				}
 			}
 		}
@@ -595,9 +598,9 @@ namespace ZMonitor
 					node.Value.Descriptor=nf.SelectedDeviceDescriptor;
 					if(node.Value.Comm.error!="")
 					{
+						MessageBox.Show(LanguageManager.Get(node.Value.Comm.error),LanguageManager.Get("MSG_ERROR"));
 						node.Value.Address=old_address;
 						node.Value.Descriptor=old_descriptor;
-						MessageBox.Show(LanguageManager.Get(node.Value.Comm.error),LanguageManager.Get("MSG_ERROR"));
 						return;
 					}
 					

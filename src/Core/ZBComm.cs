@@ -5,6 +5,7 @@ namespace ZMonitor.Core
     public class ZBComm
     {
         private ZBCommGateway gateway_driver;
+        private ZBComm gateway_comm;
         private ZBCommCallback ui_callback;
         private byte slave_address;
         private bool driver_owner;
@@ -19,6 +20,7 @@ namespace ZMonitor.Core
         public ZBComm(ZBComm gw, byte slaveaddr)
         {
             // use gateway driver
+            gateway_comm = gw; // Driver follows the gateway's Reset
             gateway_driver = gw.Driver;
             error = gateway_driver.error;
             slave_address = slaveaddr;
@@ -77,11 +79,11 @@ namespace ZMonitor.Core
             }
         }
 
-        public byte Address { get { return slave_address; } set { slave_address = value; } }
+        public byte Address { get { return slave_address; } set { slave_address = value; if (driver_owner) gateway_driver.ID = value; } }
 
         public ZBCommGateway Driver
         {
-            get { return gateway_driver; }
+            get { return gateway_comm != null ? gateway_comm.Driver : gateway_driver; }
         }
 
         /// <summary>
@@ -90,12 +92,12 @@ namespace ZMonitor.Core
         /// </summary>
         public Result StartRead(DeviceRegister[] reglist, string ui_msg)
         {
-            return gateway_driver.StartRead(reglist, this.slave_address, ui_callback, ui_msg);
+            return Driver.StartRead(reglist, this.slave_address, ui_callback, ui_msg);
         }
 
         public Result StartWrite(DeviceRegister[] reglist, string ui_msg)
         {
-            return gateway_driver.StartWrite(reglist, this.slave_address, ui_callback, ui_msg);
+            return Driver.StartWrite(reglist, this.slave_address, ui_callback, ui_msg);
         }
         #endregion
     }
