@@ -42,7 +42,7 @@ namespace ZMonitor
                 textBoxFrom.Text = gateway_desc.AddressRange[0].ToString();
                 textBoxTo.Text = gateway_desc.AddressRange[1].ToString();
             }
-            UpdateTextUI(this);
+            Utility.UpdateTextUI(this);
         }
 
         /// <summary>
@@ -50,14 +50,6 @@ namespace ZMonitor
         /// children; null until a scan found a gateway.
         /// </summary>
         public string XmlConfiguration { get { return xml_configuration; } }
-
-        private void UpdateTextUI(Control parent)
-        {
-            if (parent.Tag is string)
-                parent.Text = LanguageManager.Get((string)parent.Tag);
-            foreach (Control c in parent.Controls)
-                UpdateTextUI(c);
-        }
 
         private void buttonScan_Click(object sender, EventArgs e)
         {

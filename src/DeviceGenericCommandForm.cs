@@ -39,21 +39,13 @@ namespace ZMonitor
             }
             buttonOK.Top = buttonCancel.Top = y + 10;
             this.ClientSize = new System.Drawing.Size(this.ClientSize.Width, y + 45);
-            UpdateTextUI(this);
+            Utility.UpdateTextUI(this);
         }
 
         /// <summary>
         /// One entry per command parameter register; null where the command has no parameter.
         /// </summary>
         public ZBParameter[] Parameters { get { return parameters; } }
-
-        private void UpdateTextUI(Control parent)
-        {
-            if (parent.Tag is string)
-                parent.Text = LanguageManager.Get((string)parent.Tag);
-            foreach (Control c in parent.Controls)
-                UpdateTextUI(c);
-        }
 
         private void buttonOK_Click(object sender, EventArgs e)
         {

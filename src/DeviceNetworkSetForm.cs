@@ -30,7 +30,7 @@ namespace ZMonitor
                 buttonCancel.Visible = false;
                 textBoxChannel.ReadOnly = textBoxPanId.ReadOnly = textBoxExtPanId.ReadOnly = true;
             }
-            UpdateTextUI(this);
+            Utility.UpdateTextUI(this);
         }
 
         /// <summary>
@@ -42,14 +42,6 @@ namespace ZMonitor
         /// The settings of the fields, after OK.
         /// </summary>
         public ZBNetworkSettings Settings { get { return settings; } }
-
-        private void UpdateTextUI(Control parent)
-        {
-            if (parent.Tag is string)
-                parent.Text = LanguageManager.Get((string)parent.Tag);
-            foreach (Control c in parent.Controls)
-                UpdateTextUI(c);
-        }
 
         private void checkBoxAutomatic_CheckedChanged(object sender, EventArgs e)
         {

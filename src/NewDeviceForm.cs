@@ -58,20 +58,12 @@ namespace ZMonitor
             else if (types.Count > 0)
                 listBoxType.SelectedIndex = 0;
 
-            UpdateTextUI(this);
+            Utility.UpdateTextUI(this);
         }
 
         public DeviceDescriptor SelectedDeviceDescriptor { get { return selected_descriptor; } }
 
         public byte SelectedDeviceID { get { return selected_id; } }
-
-        private void UpdateTextUI(Control parent)
-        {
-            if (parent.Tag is string)
-                parent.Text = LanguageManager.Get((string)parent.Tag);
-            foreach (Control c in parent.Controls)
-                UpdateTextUI(c);
-        }
 
         private static string TypeText(DeviceDescriptor d)
         {

@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.Text;
+using System.Windows.Forms;
 
 namespace ZMonitor
 {
@@ -131,6 +132,17 @@ namespace ZMonitor
                 return UInt16.Parse(t, NumberStyles.AllowHexSpecifier, CultureInfo.InvariantCulture);
             }
             return UInt16.Parse(t, NumberStyles.Integer, CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
+        /// Gives a control and the controls inside it the text of the language key in their Tag.
+        /// </summary>
+        public static void UpdateTextUI(Control parent)
+        {
+            if (parent.Tag is string)
+                parent.Text = LanguageManager.Get((string)parent.Tag);
+            foreach (Control c in parent.Controls)
+                UpdateTextUI(c);
         }
 
         public static string ByteArrayToString(byte[] data)

@@ -16,16 +16,6 @@ namespace ZMonitor.Tests
     /// </summary>
     public class DeviceDialogsTests
     {
-        private static T Get<T>(object form, string field)
-        {
-            return (T)form.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
-        }
-
-        private static void Click(object form, string handler)
-        {
-            form.GetType().GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, EventArgs.Empty });
-        }
-
         /// <summary>Clicks OK; true when a message box was shown and the dialog stayed open.</summary>
         private static bool Refused(Form form)
         {
@@ -41,7 +31,7 @@ namespace ZMonitor.Tests
                 }
             };
             t.Start();
-            Click(form, "buttonOK_Click");
+            UI.Click(form, "buttonOK_Click");
             t.Dispose();
             return shown && form.DialogResult == DialogResult.None;
         }
@@ -54,7 +44,7 @@ namespace ZMonitor.Tests
 
         private static void SelectType(NewDeviceForm form, string name)
         {
-            Get<ListBox>(form, "listBoxType").SelectedIndex = Get<List<DeviceDescriptor>>(form, "types").FindIndex(x => x.Name == name);
+            UI.Get<ListBox>(form, "listBoxType").SelectedIndex = UI.Get<List<DeviceDescriptor>>(form, "types").FindIndex(x => x.Name == name);
         }
 
         [Fact]
@@ -68,14 +58,14 @@ namespace ZMonitor.Tests
             {
                 NewDeviceForm form = new NewDeviceForm(ConfigManager.Devices, gw.Value.AllowedChildren, gw, false);
                 SelectType(form, "ROUTER");
-                TextBox address = Get<TextBox>(form, "textBoxAddress");
+                TextBox address = UI.Get<TextBox>(form, "textBoxAddress");
                 address.Text = "17";
                 Assert.True(Refused(form));
                 address.Text = "200";
                 Assert.True(Refused(form));
 
                 address.Text = "19";
-                Click(form, "buttonOK_Click");
+                UI.Click(form, "buttonOK_Click");
                 Assert.Equal(DialogResult.OK, form.DialogResult);
                 Assert.Equal(19, form.SelectedDeviceID);
                 Assert.Equal("ROUTER", form.SelectedDeviceDescriptor.Name);
@@ -92,14 +82,14 @@ namespace ZMonitor.Tests
             // a new serial gateway
             NewDeviceForm form = new NewDeviceForm(ConfigManager.Devices, (byte)DeviceClassEnum.GATEWAY, null, false);
             SelectType(form, "GW_RTU");
-            Get<ComboBox>(form, "comboBoxPort").Text = "/tmp/ttyTEST";
-            Get<ComboBox>(form, "comboBoxBaud").Text = "38400";
-            Get<ComboBox>(form, "comboBoxDataBits").SelectedItem = 7;
-            Get<ComboBox>(form, "comboBoxParity").SelectedItem = Parity.Even;
-            Get<ComboBox>(form, "comboBoxStopBits").SelectedItem = StopBits.Two;
-            Get<ComboBox>(form, "comboBoxHandshake").SelectedItem = Handshake.XOnXOff;
-            Get<TextBox>(form, "textBoxAddress").Text = "5";
-            Click(form, "buttonOK_Click");
+            UI.Get<ComboBox>(form, "comboBoxPort").Text = "/tmp/ttyTEST";
+            UI.Get<ComboBox>(form, "comboBoxBaud").Text = "38400";
+            UI.Get<ComboBox>(form, "comboBoxDataBits").SelectedItem = 7;
+            UI.Get<ComboBox>(form, "comboBoxParity").SelectedItem = Parity.Even;
+            UI.Get<ComboBox>(form, "comboBoxStopBits").SelectedItem = StopBits.Two;
+            UI.Get<ComboBox>(form, "comboBoxHandshake").SelectedItem = Handshake.XOnXOff;
+            UI.Get<TextBox>(form, "textBoxAddress").Text = "5";
+            UI.Click(form, "buttonOK_Click");
             Assert.Equal(DialogResult.OK, form.DialogResult);
             SerialCommConfig s = (SerialCommConfig)CommConfig.Instance(form.SelectedDeviceDescriptor.ConnectionType, form.SelectedDeviceDescriptor.ConnectionConfig);
             Assert.Equal(new object[] { "/tmp/ttyTEST", 38400, 7, Parity.Even, StopBits.Two, Handshake.XOnXOff },
@@ -113,8 +103,8 @@ namespace ZMonitor.Tests
             try
             {
                 form = new NewDeviceForm(ConfigManager.Devices, (byte)DeviceClassEnum.GATEWAY, gw, true);
-                Get<TextBox>(form, "textBoxTcpPort").Text = "5021";
-                Click(form, "buttonOK_Click");
+                UI.Get<TextBox>(form, "textBoxTcpPort").Text = "5021";
+                UI.Click(form, "buttonOK_Click");
                 Assert.Equal(DialogResult.OK, form.DialogResult);
                 Assert.Equal(1, form.SelectedDeviceID);
                 TcpCommConfig t = (TcpCommConfig)CommConfig.Instance(form.SelectedDeviceDescriptor.ConnectionType, form.SelectedDeviceDescriptor.ConnectionConfig);
@@ -139,13 +129,13 @@ namespace ZMonitor.Tests
                 CommandDescriptor cmd = dev.AdditionalCommands.Single(c => c.Code == (ushort)ConfigurationPassword.SET_SLAVE_ADDR);
                 DeviceGenericCommandForm form = new DeviceGenericCommandForm(cmd);
                 Assert.Equal(1, form.Parameters.Count(x => x != null));
-                TextBox field = Get<TextBox[]>(form, "fields")[0];
+                TextBox field = UI.Get<TextBox[]>(form, "fields")[0];
                 field.Text = "70000";
                 Assert.True(Refused(form));
 
                 // the gateway's own address: the stand-in keeps answering as unit 1
                 field.Text = "1";
-                Click(form, "buttonOK_Click");
+                UI.Click(form, "buttonOK_Click");
                 Assert.Equal(DialogResult.OK, form.DialogResult);
                 Assert.Equal(Result.SUCCESS, ZBCommUtility.CP_GenericCommand(dev, cmd.Code, form.Parameters));
                 Assert.Contains("SET_MODBUS_ADDRESS:1", ctx.RunUntil("END#"));
@@ -167,10 +157,10 @@ namespace ZMonitor.Tests
         {
             QueueContext ctx = QueueContext.Install();
             AutoAddDevicesForm form = new AutoAddDevicesForm(ConfigManager.Devices, new ProjectRoot("scan"));
-            Get<TextBox>(form, "textBoxTo").Text = "3";
+            UI.Get<TextBox>(form, "textBoxTo").Text = "3";
             IntPtr handle = form.Handle;
-            Button scan = Get<Button>(form, "buttonScan");
-            Click(form, "buttonScan_Click");
+            Button scan = UI.Get<Button>(form, "buttonScan");
+            UI.Click(form, "buttonScan_Click");
             DateTime end = DateTime.Now.AddSeconds(20);
             while (!scan.Enabled && DateTime.Now < end)
             {
@@ -178,7 +168,7 @@ namespace ZMonitor.Tests
                 Thread.Sleep(20);
             }
             Application.DoEvents();
-            Assert.True(Get<Button>(form, "buttonOK").Enabled, Get<TextBox>(form, "textBoxLog").Text);
+            Assert.True(UI.Get<Button>(form, "buttonOK").Enabled, UI.Get<TextBox>(form, "textBoxLog").Text);
 
             ProjectRoot root = new ProjectRoot("old");
             string err;

@@ -33,15 +33,6 @@ namespace ZMonitor.Tests
             return (DataGridView)f.Controls.Find("dataGridView1", true)[0];
         }
 
-        private static void Pump(Func<bool> done)
-        {
-            for (int i = 0; i < 500 && !done(); i++)
-            {
-                Application.DoEvents();
-                Thread.Sleep(10);
-            }
-        }
-
         [Fact]
         public void RegisterAddedInTheWindowReachesTheOtherDevicesOfItsType()
         {
@@ -171,7 +162,7 @@ namespace ZMonitor.Tests
                 term.Trace("\\g[ID=1]\\0 -> READ");
                 term.Tracec("\\c01 04\\0");
                 new Thread(() => term.Trace("worker")).Start();
-                Pump(() => list.Items.Count == 2);
+                UI.Pump(() => list.Items.Count == 2);
                 term.Stop();
                 term.Trace("stopped");
                 Assert.Equal(new object[] { "\\g[ID=1]\\0 -> READ\\c01 04\\0", "worker" }, list.Items.Cast<object>());

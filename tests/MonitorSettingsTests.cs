@@ -13,14 +13,9 @@ namespace ZMonitor.Tests
 {
     public class MonitorSettingsTests
     {
-        private static T Field<T>(object form, string name)
-        {
-            return (T)form.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
-        }
-
         private static void ClickOK(Form form)
         {
-            form.GetType().GetMethod("btnOK_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { null, EventArgs.Empty });
+            UI.Click(form, "btnOK_Click");
         }
 
         /// <summary>A project with the gateway on Modbus TCP, address 1</summary>
@@ -35,7 +30,7 @@ namespace ZMonitor.Tests
         /// <summary>Ticks a register in LogSettingsForm's grid: cells 2 name, 3 log, 5 max, 6 hour, 9 day</summary>
         private static void LogRegister(LogSettingsForm form, string register, string name, string max, bool hour_day)
         {
-            DataGridViewRow row = Field<DataGridView>(form, "gridRegisters").Rows.Cast<DataGridViewRow>()
+            DataGridViewRow row = UI.Get<DataGridView>(form, "gridRegisters").Rows.Cast<DataGridViewRow>()
                 .Single(r => ((DeviceRegister)r.Tag).Descriptor.Name == register);
             row.Cells[2].Value = name;
             row.Cells[3].Value = true;
@@ -92,12 +87,12 @@ namespace ZMonitor.Tests
         {
             ZMonitor.Logger.ConfigManager.UsersConfig = new List<ZUser> { new ZUser("ann", "ann@localhost", 1), new ZUser("bob", "bob@localhost", 2) };
             MonitorSettingsForm form = new MonitorSettingsForm();
-            Field<CheckBox>(form, "chkOutOfRange").Checked = true;
-            Field<CheckedListBox>(form, "clbOutOfRange").SetItemChecked(1, true);
-            Field<CheckBox>(form, "chkTimedFtp").Checked = true;
-            Field<CheckedListBox>(form, "clbTimed").SetItemChecked(0, true);
-            Field<TextBox>(form, "txtPeriod").Text = "6";
-            Field<TextBox>(form, "txtTmpFolder").Text = "/tmp/zmon-events";
+            UI.Get<CheckBox>(form, "chkOutOfRange").Checked = true;
+            UI.Get<CheckedListBox>(form, "clbOutOfRange").SetItemChecked(1, true);
+            UI.Get<CheckBox>(form, "chkTimedFtp").Checked = true;
+            UI.Get<CheckedListBox>(form, "clbTimed").SetItemChecked(0, true);
+            UI.Get<TextBox>(form, "txtPeriod").Text = "6";
+            UI.Get<TextBox>(form, "txtTmpFolder").Text = "/tmp/zmon-events";
             form.GetEventsValues();
 
             QueueContext ctx = QueueContext.Install();
@@ -134,14 +129,14 @@ namespace ZMonitor.Tests
             foreach (string user in new[] { "first", "mailer" })
             {
                 MonitorSettingsForm form = new MonitorSettingsForm();
-                Field<TextBox>(form, "txtMailServer").Text = "127.0.0.1";
-                Field<TextBox>(form, "txtMailPort").Text = "8025";
-                Field<TextBox>(form, "txtMailUser").Text = user;
-                Field<TextBox>(form, "txtMailPassword").Text = "Secret-" + user;
-                Field<TextBox>(form, "txtFtpUser").Text = "ftp-" + user;
-                Field<TextBox>(form, "txtFtpPassword").Text = "FtpPw-" + user;
-                Field<TextBox[]>(form, "txtMsgSubject")[2].Text = "Data " + user;
-                DataGridView users = Field<DataGridView>(form, "gridUsers");
+                UI.Get<TextBox>(form, "txtMailServer").Text = "127.0.0.1";
+                UI.Get<TextBox>(form, "txtMailPort").Text = "8025";
+                UI.Get<TextBox>(form, "txtMailUser").Text = user;
+                UI.Get<TextBox>(form, "txtMailPassword").Text = "Secret-" + user;
+                UI.Get<TextBox>(form, "txtFtpUser").Text = "ftp-" + user;
+                UI.Get<TextBox>(form, "txtFtpPassword").Text = "FtpPw-" + user;
+                UI.Get<TextBox[]>(form, "txtMsgSubject")[2].Text = "Data " + user;
+                DataGridView users = UI.Get<DataGridView>(form, "gridUsers");
                 users.Rows.Clear();
                 users.Rows.Add(user, user + "@localhost", "3");
                 ClickOK(form);

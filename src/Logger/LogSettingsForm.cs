@@ -24,7 +24,7 @@ namespace ZMonitor.Logger
         public LogSettingsForm(ProjectRoot root)
         {
             InitializeComponent();
-            UpdateTextUI(this);
+            Utility.UpdateTextUI(this);
 
             // One row per register holding log entries: the high part of a doubled register shares
             // the entries of its low part.
@@ -78,14 +78,6 @@ namespace ZMonitor.Logger
                 return v;
             }
             set { txtInterval.Text = value.ToString(); }
-        }
-
-        private void UpdateTextUI(Control parent)
-        {
-            if (parent.Tag is string)
-                parent.Text = LanguageManager.Get((string)parent.Tag);
-            foreach (Control c in parent.Controls)
-                UpdateTextUI(c);
         }
 
         private static string CellText(DataGridViewRow row, int c)

@@ -29,7 +29,7 @@ namespace ZMonitor.Logger
         public MonitorSettingsForm()
         {
             InitializeComponent();
-            UpdateTextUI(this);
+            Utility.UpdateTextUI(this);
 
             MailConfig mc = ConfigManager.EmailConfig;
             txtMailFrom.Text = mc.from;
@@ -83,14 +83,6 @@ namespace ZMonitor.Logger
             DataMonitorConfig.send_timed_users_list = clbTimed.CheckedItems.Cast<string>().ToList();
             DataMonitorConfig.send_timed_period_hours = Int32.Parse(txtPeriod.Text.Trim());
             DataMonitorConfig.tmp_files_folder = txtTmpFolder.Text.Trim();
-        }
-
-        private void UpdateTextUI(Control parent)
-        {
-            if (parent.Tag is string)
-                parent.Text = LanguageManager.Get((string)parent.Tag);
-            foreach (Control c in parent.Controls)
-                UpdateTextUI(c);
         }
 
         private static string CellText(DataGridViewRow row, int c)
