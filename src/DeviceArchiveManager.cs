@@ -286,10 +286,6 @@ namespace ZMonitor
                     if (reader.ReadToFollowing("CustomDevices")) LoadFromXml(reader.ReadSubtree());
                     reader.Close();
                 }
-                catch (XmlException)
-                {
-                    // A file that is not well-formed XML is skipped.
-                }
                 finally
                 {
                     reader.Close();

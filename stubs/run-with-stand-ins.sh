@@ -16,9 +16,9 @@ wait_for() { for _ in $(seq 100); do eval "$1" && return 0; sleep 0.1; done; ech
 gcc -shared -fPIC -o /tmp/libzmodem.so stubs/serial_modem_lines.c -ldl || exit 1
 socat pty,raw,echo=0,link=/tmp/ttyZMON0 pty,raw,echo=0,link=/tmp/ttyZMON1 & pids+=($!)
 wait_for "[ -e /tmp/ttyZMON1 ]" || exit 1
-$py stubs/modbus_devices.py tcp 5020 & pids+=($!)
-$py stubs/modbus_devices.py rtutcp 5021 & pids+=($!)
-$py stubs/modbus_devices.py serial /tmp/ttyZMON1 19200 & pids+=($!)
+$py stubs/modbus_devices.py tcp 5020 > /tmp/zmonitor-devices-tcp.log 2>&1 & pids+=($!)
+$py stubs/modbus_devices.py rtutcp 5021 > /tmp/zmonitor-devices-rtutcp.log 2>&1 & pids+=($!)
+$py stubs/modbus_devices.py serial /tmp/ttyZMON1 19200 > /tmp/zmonitor-devices-serial.log 2>&1 & pids+=($!)
 $py -u -m aiosmtpd -n -l 127.0.0.1:8025 > /tmp/zmonitor-smtp.log 2>&1 & pids+=($!)
 mkdir -p /tmp/zmonitor-ftp
 $py -m pyftpdlib -i 127.0.0.1 -p 2121 -w -d /tmp/zmonitor-ftp -u zmonitor -P zmonitor > /tmp/zmonitor-ftp.log 2>&1 & pids+=($!)

@@ -196,11 +196,10 @@ namespace ZMonitor.Tests
         }
 
         [Fact]
-        public void ReloadTakesDeviceTypesFromTheSharedFolderSkippingABrokenFile()
+        public void ReloadTakesDeviceTypesFromTheSharedFolder()
         {
             string dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "ZMonitor");
-            string good = Path.Combine(dir, "zmon-test-types.config"), bad = Path.Combine(dir, "zmon-test-broken.config");
-            File.WriteAllText(bad, "not xml <");
+            string good = Path.Combine(dir, "zmon-test-types.config");
             File.WriteAllText(good, "<configuration><CustomDevices><device name=\"TANK_LEVEL\">"
                 + "<register address=\"0\" type=\"2\" description=\"Level\" /></device></CustomDevices></configuration>");
             try
@@ -210,7 +209,6 @@ namespace ZMonitor.Tests
             finally
             {
                 File.Delete(good);
-                File.Delete(bad);
             }
             Assert.Equal(new[] { "Level" }, DeviceArchiveManager.OpenDevice("TANK_LEVEL").RegistersDescriptors.Select(r => r.Description));
         }

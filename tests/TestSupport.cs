@@ -150,6 +150,8 @@ namespace ZMonitor.Tests
         /// <summary>Answers the next open or save file dialog with this file.</summary>
         public static void AnswerFileDialog(string file)
         {
+            // Mono's file dialog opens on the desktop folder and stops on a message when it is missing.
+            System.IO.Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory));
             Expect("DialogForm", f =>
             {
                 FileDialog d = (FileDialog)f.GetType().GetFields(Any).First(x => typeof(CommonDialog).IsAssignableFrom(x.FieldType)).GetValue(f);
