@@ -55,9 +55,10 @@ def context():
 
 def main(argv):
     if len(argv) == 3 and argv[1] == "tcp":
-        StartTcpServer(context=context(), address=("127.0.0.1", int(argv[2])))
+        StartTcpServer(context=context(), address=("127.0.0.1", int(argv[2])), allow_reuse_address=True)
     elif len(argv) == 3 and argv[1] == "rtutcp":
-        StartTcpServer(context=context(), framer=ModbusRtuFramer, address=("127.0.0.1", int(argv[2])))
+        StartTcpServer(context=context(), framer=ModbusRtuFramer, address=("127.0.0.1", int(argv[2])),
+                       allow_reuse_address=True)
     elif len(argv) == 4 and argv[1] == "serial":
         StartSerialServer(context=context(), framer=ModbusRtuFramer, port=argv[2], baudrate=int(argv[3]),
                           bytesize=8, parity="N", stopbits=1)

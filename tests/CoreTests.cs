@@ -176,6 +176,13 @@ namespace ZMonitor.Tests
             Assert.Equal(dm.DataEntriesTableHeaders, lines[0]);
             Assert.Equal(3, lines.Length);
             Assert.EndsWith(";215;100000", lines[2]);
+
+            // started again with the same entries (a header beyond ASCII), the log keeps its rows
+            DataMonitor again = new DataMonitor(root, null);
+            again.Start(true, true, file);
+            again.Stop();
+            ctx.RunUntil("END#");
+            Assert.Equal(lines, File.ReadAllLines(file));
         }
 
         [Fact]

@@ -111,7 +111,7 @@ public class LogFileManager
         {
             fileAccessMutex.WaitOne();
             fs = logFile.Open(FileMode.Open, FileAccess.Read);
-            StreamReader streamReader = new StreamReader(fs, Encoding.ASCII);
+            StreamReader streamReader = new StreamReader(fs, Encoding.UTF8);
             string str = streamReader.ReadLine();
             if (str != null)
             {
