@@ -11,7 +11,7 @@ py=/usr/bin/python3
 pids=()
 stop() { kill "${pids[@]}" 2>/dev/null; wait 2>/dev/null; }
 trap stop EXIT
-wait_for() { for _ in $(seq 300); do eval "$1" && return 0; sleep 0.1; done; echo "stand-in not ready: $1" >&2; return 1; }
+wait_for() { for _ in $(seq 300); do eval "$1" && return 0; sleep 0.1; done; echo "stand-in not ready: $1" >&2; tail -n 20 /tmp/zmonitor-*.log >&2; return 1; }
 
 gcc -shared -fPIC -o /tmp/libzmodem.so stubs/serial_modem_lines.c -ldl || exit 1
 socat pty,raw,echo=0,link=/tmp/ttyZMON0 pty,raw,echo=0,link=/tmp/ttyZMON1 & pids+=($!)

@@ -1,5 +1,7 @@
 using System;
+using System.Diagnostics;
 using System.IO;
+using System.Net.Sockets;
 using System.Linq;
 using Modbus;
 using Xunit;
@@ -221,6 +223,38 @@ namespace ZMonitor.Tests
             Assert.Equal("0x00FF", "0x" + Utility.UInt16ValueToString(255, "X4"));
             Assert.Equal(0x1A2B, Utility.StringToUInt16Value("0x1A2B", "X4"));
             Assert.Throws<OverflowException>(() => Utility.StringToUInt16Value("70000", ""));
+        }
+
+        [Fact]
+        public void TcpMasterReachesTheDeviceAgainAfterItDroppedTheConnection()
+        {
+            string script = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../stubs/modbus_devices.py"));
+            Func<Process> start = () =>
+            {
+                Process p = Process.Start("/usr/bin/python3", script + " tcp 5030");
+                UI.Pump(() => { try { new TcpClient("127.0.0.1", 5030).Close(); return true; } catch (SocketException) { return false; } });
+                return p;
+            };
+            Process device = start();
+            ModbusMaster tcp = new ModbusMasterTCP("127.0.0.1", 5030);
+            try
+            {
+                tcp.Connect();
+                Assert.Equal(new ushort[] { 100 }, tcp.ReadInputRegisters(1, 0, 1));
+                device.Kill();
+                device.WaitForExit();
+                device = start();
+                // the requests on the dropped connection fail; then the master connects again
+                ushort[] read = null;
+                for (int i = 0; i < 3 && read == null; i++)
+                    read = tcp.ReadInputRegisters(1, 0, 1);
+                Assert.Equal(new ushort[] { 100 }, read);
+            }
+            finally
+            {
+                device.Kill();
+                tcp.Disconnect();
+            }
         }
 
         [Fact]

@@ -78,11 +78,14 @@ namespace ZMonitor.Tests
             type.AddRegisterDescriptor(3, (int)DeviceRegisterType.RW_WORD, "Level");
             type.AddRegisterDescriptor(5, (int)DeviceRegisterType.R_WORD, "Input");
             DeviceArchiveManager.SaveDevice();
+            // Unit 50 behind two gateways: the same third-party device type twice.
             AddDevice("GW_TCP", "1");
-            ZBDevice bridge = AddDevice("BRIDGE", "16");
+            AddDevice("BRIDGE", "16");
             ZBDevice first = AddDevice(type.Name, "50");
-            Select(bridge);
-            ZBDevice other = AddDevice(type.Name, "51");
+            tree.SelectedNode = tree.Nodes["root"];
+            AddDevice("GW_RTU_TCP", "1");
+            AddDevice("BRIDGE", "16");
+            ZBDevice other = AddDevice(type.Name, "50");
 
             Select(first);
             DeviceParametersForm window = (DeviceParametersForm)form.MdiChildren.Single();
@@ -94,6 +97,10 @@ namespace ZMonitor.Tests
             Assert.Equal(new[] { "Input" }, first.Registers.Select(r => r.Description));
             Assert.Equal(new[] { "Input" }, other.Registers.Select(r => r.Description));
             Assert.Same(other, other.Registers.Single().DeviceOwner);
+            // selected, the other device is read again and shows the device's value
+            Select(other);
+            grid = Grid(form.MdiChildren.Single(), "dataGridView1");
+            UI.Pump(() => "1005".Equals(grid["colDisplayValue", 0].Value));
         }
 
         [Fact]

@@ -609,6 +609,7 @@ namespace ZMonitor.Core
                 registers.Clear();
                 for (int i = 0; i < descriptor.RegistersDescriptors.Length; i++)
                     registers.Add(new DeviceRegister(descriptor.RegistersDescriptors[i], this));
+                wait_update = true;
             }
         }
     }

@@ -82,7 +82,7 @@ namespace Modbus
                 //This sends the data over the wire
                 tcp.Send(send_buffer.ToArray());
             }
-            catch (System.IO.IOException exc)
+            catch (Exception exc) when (exc is System.IO.IOException || exc is SocketException)
             {
                 tcp.Close();
                 // The socket stays closed and the flag is set, so the following Send reconnects
@@ -106,7 +106,9 @@ namespace Modbus
 
         protected override void PrepareToReceive()
         {
-            tcp.ReceiveTimeout = 3000;
+            // After a failed Send the socket stays closed until the next Send connects again.
+            if (!reconnect_on_send)
+                tcp.ReceiveTimeout = 3000;
         }
 
     }

@@ -78,7 +78,7 @@ namespace Modbus
                 //This sends the data over the wire
                 tcp.Send(send_buffer.ToArray());
             }
-            catch (System.IO.IOException exc)
+            catch (Exception exc) when (exc is System.IO.IOException || exc is SocketException)
             {
                 tcp.Close();
                 // The socket is closed and the flag set so that the next Send builds a new socket
@@ -104,7 +104,9 @@ namespace Modbus
         {
             // The 3000 ms timeout only affects blocking Receive calls; ReceiveByte reads only when
             // Available is above zero.
-            tcp.ReceiveTimeout = 3000;
+            // After a failed Send the socket stays closed until the next Send connects again.
+            if (!reconnect_on_send)
+                tcp.ReceiveTimeout = 3000;
         }
 
     }
