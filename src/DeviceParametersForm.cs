@@ -396,10 +396,7 @@ namespace ZMonitor
             this.device_name = device_name;
             comboBoxType.Items.AddRange(Enum.GetNames(typeof(DeviceRegisterType)));
             comboBoxType.SelectedIndex = (int)DeviceRegisterType.RW_WORD;
-            foreach (Control c in Controls)
-                if (c.Tag is string)
-                    c.Text = LanguageManager.Get((string)c.Tag);
-            Text = LanguageManager.Get("MSG_DEVPAR_ADD_REGISTER");
+            Utility.UpdateTextUI(this);
         }
 
         public int RegisterAddress { get; private set; }
@@ -526,6 +523,7 @@ namespace ZMonitor
             this.Name = "AddRegisterForm";
             this.ShowInTaskbar = false;
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
+            this.Tag = "MSG_DEVPAR_ADD_REGISTER";
             this.ResumeLayout(false);
             this.PerformLayout();
         }

@@ -18,14 +18,7 @@ namespace ZMonitor
             buttonCancel.Tag = cancel;
             buttonCancel.Visible = !string.IsNullOrEmpty(cancel);
             Tag = caption;
-            UpdateTextUI();
-        }
-
-        private void UpdateTextUI()
-        {
-            Text = LanguageManager.Get((string)Tag);
-            foreach (Control c in new Control[] { labelText, buttonYes, buttonNo, buttonCancel })
-                c.Text = LanguageManager.Get((string)c.Tag);
+            Utility.UpdateTextUI(this);
         }
 
         #region Windows Form Designer generated code

@@ -130,8 +130,23 @@ namespace ZMonitor.Tests
             command(2);
             Assert.Equal((ushort)ConfigurationPassword.ROUTER_PING, Holding(1, 1)[0]);
 
-            UI.Expect("DeviceGenericCommandForm", f => { UI.Get<TextBox[]>(f, "fields")[0].Text = "16"; UI.Click(f, "buttonOK_Click"); });
+            // a value over 65535 is refused with a message
+            List<string> messages = new List<string>();
+            UI.Expect("DeviceGenericCommandForm", f =>
+            {
+                TextBox field = UI.Get<TextBox[]>(f, "fields")[0];
+                field.Text = "70000";
+                // run from the dialog's loop, not this answer's, so that the refusal's message box is answered
+                f.BeginInvoke((Action)(() =>
+                {
+                    UI.Click(f, "buttonOK_Click");
+                    field.Text = "16";
+                    UI.Click(f, "buttonOK_Click");
+                }));
+            });
+            UI.AnswerMessageBox("OK", messages);
             Assert.Contains("MSG=SET_MODBUS_ADDRESS:16", command(3));
+            Assert.StartsWith(LanguageManager.Get("MSG_DLG_WRONG_VALUE"), messages.Single());
             Assert.Equal(new ushort[] { 9, 16 }, Holding(1, 2));
             Assert.Equal(16, gw.Address);
             Assert.Equal("Gateway TCP (16)", form.MdiChildren.Single().Text);

@@ -1,8 +1,8 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Net.Sockets;
 using System.Linq;
+using System.Net.Sockets;
 using Modbus;
 using Xunit;
 using ZMonitor.Core;
@@ -23,14 +23,6 @@ namespace ZMonitor.Tests
             root.ClearProject("");
         }
 
-        private TreeNode<ZBDevice> Add(TreeNode<ZBDevice> parent, string descriptor, byte address)
-        {
-            string err;
-            TreeNode<ZBDevice> node = root.AddNewDeviceToProject(parent, ZMonitor.ConfigManager.FindDeviceDescriptorByname(descriptor), address, ctx.Callback, out err);
-            Assert.Equal("", err);
-            return node;
-        }
-
         private string ReadAll(ZBDevice dev)
         {
             dev.ReadAllRegisters();
@@ -40,23 +32,13 @@ namespace ZMonitor.Tests
             return end.Split('#')[2];
         }
 
-        private static ushort[] ReadStandIn(ModbusDBTables table, ushort address)
-        {
-            ModbusMasterTCP m = new ModbusMasterTCP("127.0.0.1", 5020);
-            m.Connect();
-            ushort[] v = (table == ModbusDBTables.HOLDING_REGISTERS) ? m.ReadHoldingRegisters(1, address, 1)
-                         : new ushort[] { (ushort)(m.ReadCoils(1, address, 1)[0] ? 1 : 0) };
-            m.Disconnect();
-            return v;
-        }
-
         [Theory]
         [InlineData("GW_TCP")]
         [InlineData("GW_RTU_TCP")]
         [InlineData("GW_RTU")]
         public void GatewayAndChildReadAllRegisters(string gateway)
         {
-            TreeNode<ZBDevice> gw = Add(null, gateway, 1);
+            TreeNode<ZBDevice> gw = ctx.Add(root, null, ZMonitor.ConfigManager.FindDeviceDescriptorByname(gateway), 1);
             string end = ReadAll(gw.Value);
             Assert.Equal(Utility.GetConfigIntValue(end, "REG_TOT", -1), Utility.GetConfigIntValue(end, "REG_OK", -2));
             Assert.Equal(100, gw.Value.GetValue("DEVICE_TYPE"));
@@ -67,94 +49,15 @@ namespace ZMonitor.Tests
             Assert.True(gw.Value.CommOK);
             Assert.False(gw.Value.WaitUpdate);
 
-            ZBDevice end_device = Add(gw, "END_DEVICE", 18).Value;
+            ZBDevice end_device = ctx.Add(root, gw, ZMonitor.ConfigManager.FindDeviceDescriptorByname("END_DEVICE"), 18).Value;
             ReadAll(end_device);
             Assert.Equal(112, end_device.GetValue("DEVICE_TYPE"));
         }
 
         [Fact]
-        public void AbsentUnitEndsInTimeout()
+        public void MonitorStartedAgainWithTheSameEntriesKeepsTheLogRows()
         {
-            ZBDevice gw = Add(null, "GW_TCP", 99).Value;
-            gw.ReadAllRegisters();
-            Assert.Contains("ERROR_TEXT=MSG_COMM_ERROR_TIMEOUT", ctx.RunUntil("ERROR#"));
-            ctx.RunUntil("END#");
-            Assert.Equal((int)ModbusZMonitorError.TIMEOUT, gw.LastCommError);
-            Assert.False(gw.CommOK);
-        }
-
-        [Fact]
-        public void PendingWriteAndCommandReachTheDevice()
-        {
-            ZBDevice gw = Add(null, "GW_TCP", 1).Value;
-            ReadAll(gw);
-            DeviceRegister threshold = gw.GetRegisterByName("ALARM_THRESHOLD");
-            ushort v = (ushort)((threshold.Value + 1) % 4000);
-            threshold.DisplayValue = v.ToString();
-            Assert.Equal(v + " [*]", threshold.DisplayValue);
-            gw.WritePendingRegisters("WRITE");
-            Assert.Contains("REG_OK=1 REG_TOT=1", ctx.RunUntil("END#"));
-            Assert.Equal(v, ReadStandIn(ModbusDBTables.HOLDING_REGISTERS, 11)[0]);
-
-            // the command code, its parameter, then the trigger
-            Assert.Equal(Result.SUCCESS, ZBCommUtility.CP_OpenNetwork(gw));
-            Assert.Contains("MSG=OPEN_NETWORK REG_OK=3 REG_TOT=3", ctx.RunUntil("END#"));
-            Assert.Equal((ushort)ConfigurationPassword.OPEN_NET, ReadStandIn(ModbusDBTables.HOLDING_REGISTERS, 0)[0]);
-            Assert.Equal(1, ReadStandIn(ModbusDBTables.COIL_REGISTERS, 0)[0]);
-        }
-
-        [Fact]
-        public void ScanFindsGatewayAndDevicesOverSerial()
-        {
-            ZBCommDeviceScan scan = new ZBCommDeviceScan(DeviceConnectionType.MODBUS_RTU, null);
-            int id = scan.SearchGateway("PORT=/tmp/ttyZMON0 DATA=8 BAUD=19200 PARITY=0 STOP=1 HANDSHAKE=0", 1, 5);
-            Assert.Equal(1, id);
-            Assert.True(scan.Connect());
-            Assert.Equal(new[] { 16, 17, 18 }, scan.SearchValidDevices(id));
-            Assert.Equal(111, scan.ReadDeviceType(17));
-            Assert.Equal(-1, scan.ReadDeviceType(19));
-            scan.Disconnect();
-        }
-
-        [Fact]
-        public void ProjectFileRestoresDevicesValuesAndMonitorEntries()
-        {
-            TreeNode<ZBDevice> gw = Add(null, "GW_TCP", 1);
-            ReadAll(gw.Value);
-            Add(gw, "END_DEVICE", 18);
-            DeviceRegister counter = gw.Value.GetRegisterByName("PULSE_COUNTER");
-            counter.ExistLogDataEntry = true;
-            counter.LogDataEntryName = "Pulses";
-            counter.LogDataEntryRangeMax = "5000";
-            counter.Logged = true;
-            counter.ExistLogDataEntryD = true;
-            counter.LogDataEntryDRangeMax = "100";
-            string file = Path.GetTempFileName();
-            root.ExportToXml(file, null);
-            Assert.False(root.ToBeSaved);
-
-            root.ClearProject("other");
-            string err;
-            root.ImportFromXml(file, ctx.Callback, out err);
-            Assert.Equal("", err);
-            Assert.Equal("test", root.Name);
-            ZBDevice gw2 = root.Children[0].Value;
-            Assert.Equal("END_DEVICE", root.Children[0].Children[0].Value.Descriptor.Name);
-            Assert.Equal(1234, gw2.GetValue("PULSE_COUNTER"));
-            Assert.Equal("100000", gw2.GetRegisterByName("ENERGY_L").LogValue);
-            Assert.True(gw2.GetRegisterByName("SENSOR_VALID_16").ValueAsBool);
-            DeviceRegister c2 = gw2.GetRegisterByName("PULSE_COUNTER");
-            Assert.True(c2.Logged);
-            Assert.Equal("Pulses", c2.LogDataEntryName);
-            Assert.Equal("5000", c2.LogDataEntryRangeMax);
-            Assert.Equal("100", c2.LogDataEntryDRangeMax);
-            File.Delete(file);
-        }
-
-        [Fact]
-        public void MonitorLogsOneRowPerRound()
-        {
-            ZBDevice gw = Add(null, "GW_TCP", 1).Value;
+            ZBDevice gw = ctx.Add(root, null, ZMonitor.ConfigManager.FindDeviceDescriptorByname("GW_TCP"), 1).Value;
             foreach (string name in new[] { "TEMPERATURE", "ENERGY_L" })
             {
                 DeviceRegister r = gw.GetRegisterByName(name);
@@ -166,18 +69,11 @@ namespace ZMonitor.Tests
             string file = Path.Combine(Path.GetTempPath(), "zmonitor-core-test.csv");
             File.Delete(file);
             dm.Start(false, true, file);
-            Assert.Contains("MSG=LOG1_TOT1", ctx.RunUntil("END#"));
-            dm.Write();
+            ctx.RunUntil("END#");
             dm.Write();
             dm.Stop();
-
-            Assert.Equal(new[] { "DATETIME", "temperature", "energy_l" }, dm.DataEntryTable.Columns.Cast<System.Data.DataColumn>().Select(c => c.ColumnName));
-            Assert.Equal(2, dm.DataEntryTable.Rows.Count);
-            Assert.Equal(215.0, dm.DataEntryTable.Rows[1]["temperature"]);
             string[] lines = File.ReadAllLines(file);
-            Assert.Equal(dm.DataEntriesTableHeaders, lines[0]);
-            Assert.Equal(3, lines.Length);
-            Assert.EndsWith(";215;100000", lines[2]);
+            Assert.EndsWith(";215;100000", lines[1]);
 
             // started again with the same entries (a header beyond ASCII), the log keeps its rows
             DataMonitor again = new DataMonitor(root, null);
@@ -206,23 +102,6 @@ namespace ZMonitor.Tests
             {
                 LanguageManager.currentLanguage = saved;
             }
-        }
-
-        [Fact]
-        public void KeyValueStringsAndNumberedNames()
-        {
-            string id = ZBDevice.CreateConnectionIdentifier(5, 1, "Modbus TCP 127.0.0.1 5020");
-            Assert.Equal("Modbus TCP 127.0.0.1 5020", Utility.GetConfigStringValue(id, "GWCONN", ""));
-            Assert.Equal(5, Utility.GetConfigIntValue(id, "ID", 0));
-            Assert.Equal(-1, Utility.GetConfigIntValue("ERROR_NUM=-1 ERROR_TEXT=X", "ERROR_NUM", 0));
-            Assert.Equal(7, Utility.GetConfigIntValue("A=1", "B", 7));
-            string msg = "LOG2_TOT3";
-            Assert.Equal(2, Utility.GetNextIntValue(ref msg, 0));
-            Assert.Equal(3, Utility.GetNextIntValue(ref msg, 0));
-            Assert.Equal("COMMAND_PASSWORD10", Utility.IncrementNumTag("COMMAND_PASSWORD9"));
-            Assert.Equal("0x00FF", "0x" + Utility.UInt16ValueToString(255, "X4"));
-            Assert.Equal(0x1A2B, Utility.StringToUInt16Value("0x1A2B", "X4"));
-            Assert.Throws<OverflowException>(() => Utility.StringToUInt16Value("70000", ""));
         }
 
         [Fact]

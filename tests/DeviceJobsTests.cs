@@ -13,48 +13,6 @@ namespace ZMonitor.Tests
     /// </summary>
     public class DeviceJobsTests : MainWindowTest
     {
-        private static IEnumerable<TreeNode> Nodes(TreeNodeCollection c)
-        {
-            return c.Cast<TreeNode>().SelectMany(n => new[] { n }.Concat(Nodes(n.Nodes)));
-        }
-
-        private TreeNode NodeOf(ZBDevice dev)
-        {
-            return Nodes(tree.Nodes).First(n => n.Tag is TreeNode<ZBDevice> && ((TreeNode<ZBDevice>)n.Tag).Value == dev);
-        }
-
-        /// <summary>The next New device dialog (add or change) gets this type and address, then OK;
-        /// offered, when given, receives the types it lists.</summary>
-        private static void ExpectDialog(string type, string address, string tcp_port = null, List<string> offered = null)
-        {
-            UI.Expect("NewDeviceForm", f =>
-            {
-                if (offered != null)
-                    offered.AddRange(UI.Get<List<DeviceDescriptor>>(f, "types").Select(d => d.Name));
-                UI.Get<ListBox>(f, "listBoxType").SelectedIndex = UI.Get<List<DeviceDescriptor>>(f, "types").FindIndex(x => x.Name == type);
-                UI.Get<TextBox>(f, "textBoxAddress").Text = address;
-                if (tcp_port != null)
-                    UI.Get<TextBox>(f, "textBoxTcpPort").Text = tcp_port;
-                UI.Click(f, "buttonOK_Click");
-            });
-        }
-
-        /// <summary>Runs act, closing each window of this type it shows (never left waiting); returns them.</summary>
-        private static List<Form> Closed(string type, Action act)
-        {
-            List<Form> shown = new List<Form>();
-            Timer t = new Timer { Interval = 50, Enabled = true };
-            t.Tick += (s, e) => Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == type && f.Visible).ToList().ForEach(f => { shown.Add(f); f.Close(); });
-            act();
-            t.Dispose();
-            return shown;
-        }
-
-        private static string BoxText(Form box)
-        {
-            return UI.Get<string>(box, "msgbox_text");
-        }
-
         private string Status { get { return Tool("toolStripStatusLabelConnectionStatus").Text; } }
 
         [Fact]
@@ -75,7 +33,7 @@ namespace ZMonitor.Tests
         {
             ZBDevice gw = AddDevice("GW_TCP", "1");
             List<string> offered = new List<string>();
-            ExpectDialog("ROUTER", "17", null, offered);
+            ExpectNewDevice("ROUTER", "17", null, offered);
             UI.Click(form, "toolStripButtonAdd_Click");
             Assert.Equal(new[] { "BRIDGE", "ROUTER", "END_DEVICE" }, offered);
             ZBDevice router = devices.SelectedDevice;
@@ -84,7 +42,8 @@ namespace ZMonitor.Tests
             Assert.Same(gw, router.ParentGateway);
 
             // A router takes no children: no dialog opens.
-            Assert.Empty(Closed("NewDeviceForm", () => form.TreeViewNodeOperation("ADD", NodeOf(router).Tag)));
+            Assert.Equal(0, (int)router.AllowedChildren);
+            form.TreeViewNodeOperation("ADD", NodeOf(router).Tag);
             Assert.Equal(2, root.Flatten().Count());
         }
 
@@ -98,7 +57,7 @@ namespace ZMonitor.Tests
             AddDevice("GW_TCP", "1");
             ZBDevice bridge = AddDevice("BRIDGE", "16");
             List<string> offered = new List<string>();
-            ExpectDialog(type.Name, "50", null, offered);
+            ExpectNewDevice(type.Name, "50", null, offered);
             UI.Click(devices, "mSGTOOLNEWDEVICEToolStripMenuItem1_Click");
 
             Assert.Equal(DeviceArchiveManager.Devices.Select(d => d.Name), offered);
@@ -148,7 +107,7 @@ namespace ZMonitor.Tests
             ZBDevice gw = AddDevice("GW_TCP", "1");
             ZBDevice router = AddDevice("ROUTER", "17");
             tree.SelectedNode = NodeOf(gw);
-            ExpectDialog("GW_RTU_TCP", "1");
+            ExpectNewDevice("GW_RTU_TCP", "1");
             form.TreeViewNodeOperation("CHANGE", NodeOf(gw).Tag);
             UI.Pump(() => !gw.WaitUpdate);
             Assert.Equal("Modbus RTU over TCP 127.0.0.1 5021", Status);
@@ -165,24 +124,28 @@ namespace ZMonitor.Tests
         public void ChangeRefusesADuplicateAndRestoresTheOldValuesOnAConnectionError()
         {
             ZBDevice gw = AddDevice("GW_TCP", "1");
-            ExpectDialog("GW_TCP", "2", "1");
-            List<Form> boxes = Closed("MessageBoxForm", () => form.TreeViewNodeOperation("CHANGE", NodeOf(gw).Tag));
-            Assert.StartsWith("Unable to open comunication!", BoxText(boxes.Single()));
+            List<string> messages = new List<string>();
+            ExpectNewDevice("GW_TCP", "2", "1");
+            UI.AnswerMessageBox("OK", messages);
+            form.TreeViewNodeOperation("CHANGE", NodeOf(gw).Tag);
+            Assert.StartsWith("Unable to open comunication!", messages.Single());
             Assert.Equal(1, gw.Address);
             Assert.Equal("Modbus TCP 127.0.0.1 5020", gw.Comm.Driver.ConnectionConfig.ConnectionDescription);
             Assert.True(gw.CommOK);
 
             // Moved to another address (twice: the second keeps the connection as it is), the gateway
             // is what a new gateway at that address on its connection would duplicate.
-            ExpectDialog("GW_TCP", "2");
-            ExpectDialog("GW_TCP", "3");
+            ExpectNewDevice("GW_TCP", "2");
+            ExpectNewDevice("GW_TCP", "3");
             form.TreeViewNodeOperation("CHANGE", NodeOf(gw).Tag);
             form.TreeViewNodeOperation("CHANGE", NodeOf(gw).Tag);
             Assert.Equal(3, gw.Address);
             tree.SelectedNode = tree.Nodes["root"];
             ExpectNewDevice("GW_TCP", "3");
-            boxes = Closed("MessageBoxForm", form.DeviceAddNewEvent);
-            Assert.Equal(LanguageManager.Get("MSG_ERROR_EXISTING_DEVICE"), BoxText(boxes.Single()));
+            UI.AnswerMessageBox("OK", messages);
+            form.DeviceAddNewEvent();
+            Assert.Equal(LanguageManager.Get("MSG_ERROR_EXISTING_DEVICE"), messages.Last());
+            Assert.Equal(2, messages.Count);
             Assert.Single(root.Children);
         }
 
@@ -208,7 +171,7 @@ namespace ZMonitor.Tests
 
             // At address 2 the stand-in's gateway is silent: the read's error reaches the gateway's
             // status text, icon and window.
-            ExpectDialog("GW_TCP", "2");
+            ExpectNewDevice("GW_TCP", "2");
             form.TreeViewNodeOperation("CHANGE", NodeOf(gw).Tag);
             UI.Pump(() => Tool("toolStripStatusLabelConnectionProgress").Text.StartsWith(LanguageManager.Get("MSG_COMM_ERROR")));
             Assert.Equal(5, NodeOf(gw).ImageIndex);

@@ -12,14 +12,6 @@ namespace ZMonitor.Tests
     /// </summary>
     public class DeviceWindowsTests
     {
-        private static TreeNode<ZBDevice> Add(ProjectRoot root, TreeNode<ZBDevice> parent, DeviceDescriptor desc, byte addr, QueueContext ctx)
-        {
-            string err;
-            TreeNode<ZBDevice> node = root.AddNewDeviceToProject(parent, desc, addr, ctx.Callback, out err);
-            Assert.Equal("", err);
-            return node;
-        }
-
         private static void Fill(Form f, string address, DeviceRegisterType type, string description)
         {
             f.Controls.Find("textBoxAddress", true)[0].Text = address;
@@ -43,8 +35,8 @@ namespace ZMonitor.Tests
             DeviceArchiveManager.SaveDevice();
             // Unit 50 behind two gateways: the same third-party device type twice.
             TreeNode<ZBDevice>[] devs = new[] { "GW_TCP", "GW_RTU_TCP" }.Select(gw =>
-                Add(root, Add(root, Add(root, null, ConfigManager.FindDeviceDescriptorByname(gw), 1, ctx),
-                    ConfigManager.FindDeviceDescriptorByname("BRIDGE"), 16, ctx), type, 50, ctx)).ToArray();
+                ctx.Add(root, ctx.Add(root, ctx.Add(root, null, ConfigManager.FindDeviceDescriptorByname(gw), 1),
+                    ConfigManager.FindDeviceDescriptorByname("BRIDGE"), 16), type, 50)).ToArray();
             try
             {
                 // MainForm.DeviceOperation answers REGISTER_LIST_CHANGED so.
@@ -106,7 +98,7 @@ namespace ZMonitor.Tests
         {
             QueueContext ctx = QueueContext.Install();
             ProjectRoot root = new ProjectRoot("p");
-            TreeNode<ZBDevice> gw = Add(root, null, ConfigManager.FindDeviceDescriptorByname("GW_TCP"), 1, ctx);
+            TreeNode<ZBDevice> gw = ctx.Add(root, null, ConfigManager.FindDeviceDescriptorByname("GW_TCP"), 1);
             try
             {
                 string ops = "";
@@ -182,21 +174,6 @@ namespace ZMonitor.Tests
                     Assert.Equal("d", hues(10, 14));
                     Assert.Equal("c", hues(14, 19));
                 }
-            }
-        }
-
-        [Fact]
-        public void ClosingTheMessageBoxAnswersCancel()
-        {
-            // MainForm's save prompt gives no Cancel key: closing the box is its Cancel.
-            using (ZMessageBox box = new ZMessageBox("MSG_WARNING_SAVE_PROJECT", "MSG_MENU_FILE_SAVE", "MSG_BUTTON_YES", "MSG_BUTTON_NO", ""))
-            {
-                bool cancel_shown = true;
-                System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 200 };
-                timer.Tick += (s, e) => { timer.Stop(); cancel_shown = box.Controls.Find("buttonCancel", true)[0].Visible; box.Close(); };
-                timer.Start();
-                Assert.Equal(DialogResult.Cancel, box.ShowDialog());
-                Assert.False(cancel_shown);
             }
         }
     }

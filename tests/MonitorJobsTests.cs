@@ -18,13 +18,6 @@ namespace ZMonitor.Tests
     {
         private DataMonitor Monitor { get { return UI.Get<DataMonitor>(form, "dataMonitorManager"); } }
 
-        private void Select(ZBDevice dev)
-        {
-            Func<TreeNodeCollection, IEnumerable<TreeNode>> all = null;
-            all = nodes => nodes.Cast<TreeNode>().SelectMany(n => new[] { n }.Concat(all(n.Nodes)));
-            tree.SelectedNode = all(tree.Nodes).Single(n => n.Tag is TreeNode<ZBDevice> && ((TreeNode<ZBDevice>)n.Tag).Value == dev);
-        }
-
         private static DeviceRegister Log(ZBDevice dev, string name, string log_name, string max = "")
         {
             DeviceRegister r = dev.GetRegisterByName(name);
@@ -87,7 +80,7 @@ namespace ZMonitor.Tests
             AddDevice("BRIDGE", "16");
             ZBDevice other = AddDevice(type.Name, "50");
 
-            Select(first);
+            tree.SelectedNode = NodeOf(first);
             DeviceParametersForm window = (DeviceParametersForm)form.MdiChildren.Single();
             Assert.Same(first, window.DeviceNode.Value);
             DataGridView grid = Grid(window, "dataGridView1");
@@ -98,7 +91,7 @@ namespace ZMonitor.Tests
             Assert.Equal(new[] { "Input" }, other.Registers.Select(r => r.Description));
             Assert.Same(other, other.Registers.Single().DeviceOwner);
             // selected, the other device is read again and shows the device's value
-            Select(other);
+            tree.SelectedNode = NodeOf(other);
             grid = Grid(form.MdiChildren.Single(), "dataGridView1");
             UI.Pump(() => "1005".Equals(grid["colDisplayValue", 0].Value));
         }

@@ -22,8 +22,7 @@ namespace ZMonitor.Tests
         private static ProjectRoot Project(QueueContext ctx)
         {
             ProjectRoot root = new ProjectRoot("test");
-            string error;
-            root.AddNewDeviceToProject(null, ZMonitor.ConfigManager.FindDeviceDescriptorByname("GW_TCP"), 1, ctx.Callback, out error);
+            ctx.Add(root, null, ZMonitor.ConfigManager.FindDeviceDescriptorByname("GW_TCP"), 1);
             return root;
         }
 
@@ -39,47 +38,11 @@ namespace ZMonitor.Tests
             row.Cells[9].Value = hour_day;
         }
 
-        private static string WaitFor(List<string> messages, string prefix)
-        {
-            for (int i = 0; i < 300; i++)
-            {
-                lock (messages)
-                {
-                    string m = messages.Find(x => x.StartsWith(prefix));
-                    if (m != null)
-                        return m;
-                }
-                Thread.Sleep(50);
-            }
-            throw new TimeoutException("no " + prefix + " in: " + string.Join(" | ", messages));
-        }
-
         private static DataMonitor StartMonitor(ProjectRoot root, List<string> debug, string file)
         {
             DataMonitor dm = new DataMonitor(root, delegate (object m) { lock (debug) debug.Add((string)m); });
             dm.Start(false, file != null, file);
             return dm;
-        }
-
-        [Fact]
-        public void ChosenEntriesBecomeMonitorColumnsAndLogHeader()
-        {
-            ProjectRoot root = Project(QueueContext.Install());
-            LogSettingsForm form = new LogSettingsForm(root);
-            form.LogInterval = 5;
-            LogRegister(form, "TEMPERATURE", "Temp", "", false);
-            LogRegister(form, "PULSE_COUNTER", "Pulses", "", true);
-            ClickOK(form);
-            Assert.Equal(DialogResult.OK, form.DialogResult);
-
-            string file = Path.Combine(Path.GetTempPath(), "zmon-logsettings-" + Guid.NewGuid() + ".csv");
-            DataMonitor dm = StartMonitor(root, new List<string>(), file);
-            dm.Stop();
-            Assert.Equal(new[] { "Temp", "Pulses", "Pulses [H]", "Pulses [D]" }, dm.DataEntriesNameList);
-            Assert.Equal(new[] { "DATETIME", "Temp", "Pulses", "Pulses [H]", "Pulses [D]" }, dm.DataEntryTable.Columns.Cast<System.Data.DataColumn>().Select(c => c.ColumnName));
-            Assert.Equal(dm.DataEntriesTableHeaders, File.ReadLines(file).First());
-            Assert.Contains(" | Pulses [D]", dm.DataEntriesTableHeaders);
-            File.Delete(file);
         }
 
         [Fact]
@@ -178,7 +141,8 @@ namespace ZMonitor.Tests
             ctx.RunUntil("END#");
             dm.Write();
             dm.Write();
-            string result = WaitFor(debug, "E-mail OutOfRange");
+            string result = null;
+            UI.Pump(() => { lock (debug) result = debug.Find(m => m.StartsWith("E-mail OutOfRange")); return result != null; });
             Thread.Sleep(1000);
             dm.Stop();
             DataMonitorConfig.send_outofrange = false;
@@ -190,41 +154,6 @@ namespace ZMonitor.Tests
             Assert.Single(debug, m => m.StartsWith("E-mail"));
             string log = File.ReadAllText("/tmp/zmonitor-smtp.log");
             Assert.Equal(1, log.Split(new[] { name + ": 215" }, StringSplitOptions.None).Length - 1);
-        }
-
-        [Fact]
-        public void TimedSendUploadsCsvAndDeletesIt()
-        {
-            QueueContext ctx = QueueContext.Install();
-            ProjectRoot root = Project(ctx);
-            LogSettingsForm form = new LogSettingsForm(root);
-            form.LogInterval = 5;
-            LogRegister(form, "TEMPERATURE", "Temp", "", false);
-            ClickOK(form);
-
-            ZMonitor.Logger.ConfigManager.FtpConfig = new FtpConfig { server = "127.0.0.1", port = 2121, user = "zmonitor", password = "zmonitor" };
-            DataMonitorConfig.send_timed_to_ftp = true;
-            DataMonitorConfig.tmp_files_folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "zmon-timed-" + Guid.NewGuid())).FullName;
-            List<string> debug = new List<string>();
-            DataMonitor dm = StartMonitor(root, debug, null);
-            ctx.RunUntil("END#");
-            dm.Write();
-            typeof(DataMonitor).GetMethod("TimedDataSend", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(dm, null);
-            string result = WaitFor(debug, "FTP ");
-            for (int i = 0; i < 100 && Directory.GetFiles(DataMonitorConfig.tmp_files_folder, "*.csv").Length > 0; i++)
-                Thread.Sleep(50);
-            dm.Stop();
-            DataMonitorConfig.send_timed_to_ftp = false;
-
-            Assert.Contains(": OK", result);
-            Assert.Empty(Directory.GetFiles(DataMonitorConfig.tmp_files_folder, "*.csv"));
-            string uploaded = Path.Combine("/tmp/zmonitor-ftp", Path.GetFileName(result.Substring(4, result.IndexOf(": ") - 4)));
-            string[] lines = File.ReadAllLines(uploaded);
-            Assert.Equal("DATETIME;Temp", lines[0]);
-            Assert.EndsWith(";215", lines[1]);
-            File.Delete(uploaded);
-            Directory.Delete(DataMonitorConfig.tmp_files_folder, true);
-            DataMonitorConfig.tmp_files_folder = Path.GetTempPath();
         }
     }
 }

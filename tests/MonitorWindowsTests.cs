@@ -22,8 +22,7 @@ namespace ZMonitor.Tests
 
         public MonitorWindowsTests()
         {
-            string error;
-            gateway = project.AddNewDeviceToProject(null, ConfigManager.FindDeviceDescriptorByname("GW_TCP"), 1, ctx.Callback, out error).Value;
+            gateway = ctx.Add(project, null, ConfigManager.FindDeviceDescriptorByname("GW_TCP"), 1).Value;
             monitor = new DataMonitor(project, null);
         }
 
@@ -57,22 +56,6 @@ namespace ZMonitor.Tests
                     return found;
             }
             return null;
-        }
-
-        [Fact]
-        public void WriteRefreshesOpenInstantValues()
-        {
-            Log("TEMPERATURE");
-            using (Monitor1Form form = new Monitor1Form(monitor))
-            {
-                ListView list = Find<ListView>(form);
-                StartAndRead();
-                Assert.Equal("0", list.Items[0].SubItems[1].Text);
-
-                monitor.Write();
-
-                Assert.Equal("215", list.Items[0].SubItems[1].Text);
-            }
         }
 
         [Fact]

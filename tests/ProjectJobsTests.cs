@@ -32,19 +32,6 @@ namespace ZMonitor.Tests
             return f;
         }
 
-        private static void CloseWithoutSaving(MainForm f)
-        {
-            if (UI.Get<ProjectRoot>(f, "treeRoot").ToBeSaved)
-                UI.AnswerDialog("ZMessageBox", DialogResult.No);
-            f.Close();
-            f.Dispose();
-        }
-
-        private static IEnumerable<TreeNode> Below(TreeNode n)
-        {
-            return n.Nodes.Cast<TreeNode>().SelectMany(c => new[] { c }.Concat(Below(c)));
-        }
-
         private static TreeView TreeOf(MainForm f)
         {
             return UI.Get<TreeView>(UI.Get<DevicesTreeView>(f, "treeView"), "treeView1");

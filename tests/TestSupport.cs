@@ -52,6 +52,15 @@ namespace ZMonitor.Tests
             }
         }
 
+        /// <summary>Adds a device of this type to the project, its callbacks recorded here; it is added without error.</summary>
+        public TreeNode<ZBDevice> Add(ProjectRoot root, TreeNode<ZBDevice> parent, DeviceDescriptor type, byte address)
+        {
+            string err;
+            TreeNode<ZBDevice> node = root.AddNewDeviceToProject(parent, type, address, Callback, out err);
+            Assert.Equal("", err);
+            return node;
+        }
+
         public static QueueContext Install()
         {
             QueueContext ctx = new QueueContext();
@@ -185,10 +194,26 @@ namespace ZMonitor.Tests
 
         public void Dispose()
         {
-            if (root.ToBeSaved)
+            CloseWithoutSaving(form);
+        }
+
+        protected static void CloseWithoutSaving(MainForm f)
+        {
+            if (UI.Get<ProjectRoot>(f, "treeRoot").ToBeSaved)
                 UI.AnswerDialog("ZMessageBox", DialogResult.No);
-            form.Close();
-            form.Dispose();
+            f.Close();
+            f.Dispose();
+        }
+
+        /// <summary>The nodes below n, depth first.</summary>
+        protected static IEnumerable<TreeNode> Below(TreeNode n)
+        {
+            return n.Nodes.Cast<TreeNode>().SelectMany(c => new[] { c }.Concat(Below(c)));
+        }
+
+        protected TreeNode NodeOf(ZBDevice dev)
+        {
+            return Below(tree.Nodes["root"]).First(n => ((TreeNode<ZBDevice>)n.Tag).Value == dev);
         }
 
         /// <summary>Adds a device under the selected node with the New device dialog; waits for its first read.</summary>
@@ -203,13 +228,18 @@ namespace ZMonitor.Tests
             return dev;
         }
 
-        /// <summary>The next New device dialog gets this type and address, then OK.</summary>
-        protected static void ExpectNewDevice(string type, string address)
+        /// <summary>The next New device dialog (add or change) gets this type, address and, when given, TCP port,
+        /// then OK; offered, when given, receives the types it lists.</summary>
+        protected static void ExpectNewDevice(string type, string address, string tcp_port = null, List<string> offered = null)
         {
             UI.Expect("NewDeviceForm", f =>
             {
+                if (offered != null)
+                    offered.AddRange(UI.Get<List<DeviceDescriptor>>(f, "types").Select(d => d.Name));
                 UI.Get<ListBox>(f, "listBoxType").SelectedIndex = UI.Get<List<DeviceDescriptor>>(f, "types").FindIndex(x => x.Name == type);
                 UI.Get<TextBox>(f, "textBoxAddress").Text = address;
+                if (tcp_port != null)
+                    UI.Get<TextBox>(f, "textBoxTcpPort").Text = tcp_port;
                 UI.Click(f, "buttonOK_Click");
             });
         }

@@ -32,16 +32,8 @@ namespace ZMonitor.Logger
         private static void Tick(object state)
         {
             DateTimeEventHandler handler = TimerEvent;
-            try
-            {
-                if (handler != null)
-                    handler();
-            }
-            catch (Exception ex)
-            {
-                // a timer thread must not end the program
-                DataMonitor.WriteDebugFile("Timer event: " + ex.Message);
-            }
+            if (handler != null)
+                handler();
         }
     }
 }

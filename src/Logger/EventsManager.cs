@@ -97,8 +97,6 @@ namespace ZMonitor.Logger
                         if (u != null && !string.IsNullOrEmpty(u.EMail))
                             msg.To.Add(u.EMail);
                     }
-                    if (msg.To.Count == 0)
-                        throw new InvalidOperationException("no user with an e-mail address");
                     msg.Subject = string.IsNullOrEmpty(content.subject) ? kind : content.subject;
                     msg.Body = (content.body ?? "") + "\r\n" + text;
                     if (attachment != null)

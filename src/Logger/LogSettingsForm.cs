@@ -80,7 +80,7 @@ namespace ZMonitor.Logger
             set { txtInterval.Text = value.ToString(); }
         }
 
-        private static string CellText(DataGridViewRow row, int c)
+        internal static string CellText(DataGridViewRow row, int c)
         {
             return Convert.ToString(row.Cells[c].Value).Trim();
         }

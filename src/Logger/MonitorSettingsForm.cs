@@ -85,16 +85,11 @@ namespace ZMonitor.Logger
             DataMonitorConfig.tmp_files_folder = txtTmpFolder.Text.Trim();
         }
 
-        private static string CellText(DataGridViewRow row, int c)
-        {
-            return Convert.ToString(row.Cells[c].Value).Trim();
-        }
-
         /// <summary>The event user lists offer the users of the grid, keeping the checked ones.</summary>
         private void RefreshUserLists()
         {
             string[] names = gridUsers.Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow)
-                .Select(r => CellText(r, 0)).Where(n => n.Length > 0).ToArray();
+                .Select(r => LogSettingsForm.CellText(r, 0)).Where(n => n.Length > 0).ToArray();
             foreach (CheckedListBox clb in new CheckedListBox[] { clbOutOfRange, clbFault, clbTimed })
             {
                 List<string> checked_names = clb.CheckedItems.Cast<string>().ToList();
@@ -139,12 +134,12 @@ namespace ZMonitor.Logger
             List<ZUser> users = new List<ZUser>();
             foreach (DataGridViewRow row in gridUsers.Rows)
             {
-                if (row.IsNewRow || CellText(row, 0).Length == 0)
+                if (row.IsNewRow || LogSettingsForm.CellText(row, 0).Length == 0)
                     continue;
-                string lv = CellText(row, 2);
+                string lv = LogSettingsForm.CellText(row, 2);
                 if (!ReadNumber(lv.Length > 0 ? lv : "0", tabUsers, "MSG_MONSET_LEVEL", 0, Int32.MaxValue, out level))
                     return;
-                users.Add(new ZUser(CellText(row, 0), CellText(row, 1), level));
+                users.Add(new ZUser(LogSettingsForm.CellText(row, 0), LogSettingsForm.CellText(row, 1), level));
             }
 
             MailConfig mc = ConfigManager.EmailConfig;
