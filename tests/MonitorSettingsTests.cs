@@ -38,13 +38,6 @@ namespace ZMonitor.Tests
             row.Cells[9].Value = hour_day;
         }
 
-        private static DataMonitor StartMonitor(ProjectRoot root, List<string> debug, string file)
-        {
-            DataMonitor dm = new DataMonitor(root, delegate (object m) { lock (debug) debug.Add((string)m); });
-            dm.Start(false, file != null, file);
-            return dm;
-        }
-
         [Fact]
         public void EventsKeptInProject()
         {
@@ -137,7 +130,8 @@ namespace ZMonitor.Tests
             DataMonitorConfig.send_outofrange = true;
             DataMonitorConfig.send_outofrange_users_list = new List<string> { "op" };
             List<string> debug = new List<string>();
-            DataMonitor dm = StartMonitor(root, debug, null);
+            DataMonitor dm = new DataMonitor(root, delegate (object m) { lock (debug) debug.Add((string)m); });
+            dm.Start(false, false, null);
             ctx.RunUntil("END#");
             dm.Write();
             dm.Write();
