@@ -29,7 +29,9 @@ namespace ZMonitor.Core
 
         public void Dispose()
         {
-            Disconnect();
+            // Without a master (SearchGateway not run, or it failed) there is nothing to close.
+            if (modbus_master != null)
+                Disconnect();
         }
 
         public bool Connect()
@@ -88,6 +90,7 @@ namespace ZMonitor.Core
                 }
                 catch(Exception ex)
                 {
+                    error = "Unable to open comunication!\r\n" + ex.Message;
                     return -1;
                 }
                 // -----------------------------------------------------------------------------------------

@@ -322,14 +322,16 @@ namespace ZMonitor.Core
                 }
                 else
                 {
-                    // Only a value register adds the pending partial bool byte here; boolByte and
-                    // bitOff are not reset, so a later bool group starts from the leftover bits
-                    // and offset rather than a fresh byte.
+                    // A value register closes the pending partial bool byte, so a later bool
+                    // group starts from a fresh byte.
                     if( bitOff > 0 )
+                    {
                         buff.Add( boolByte );
-                    // BitConverter emits the full int in machine byte order, so each non-bool
-                    // register adds four bytes, while SetRegistersValuesAsBin reads two bytes per
-                    // value register; the two layouts are not symmetric.
+                        boolByte = 0;
+                        bitOff = 0;
+                    }
+                    // Value is a ushort: two bytes in machine byte order, as
+                    // SetRegistersValuesAsBin reads them back.
                     buff.AddRange( BitConverter.GetBytes( r.Value ) );
                 }
             }
