@@ -115,7 +115,7 @@ namespace ZMonitor
             {
                 StringBuilder sb = new StringBuilder();
                 XmlWriterSettings ws = new XmlWriterSettings();
-                // ImportFromXmlString reads the text as ASCII bytes: no encoding declaration.
+                // ImportFromXmlString reads the text as UTF-8 bytes: no encoding declaration.
                 ws.OmitXmlDeclaration = true;
                 using (XmlWriter xw = XmlWriter.Create(sb, ws))
                 {

@@ -62,6 +62,7 @@ namespace ZMonitor
         public void RemoveRegistersDescriptors()
         {
             registers.Clear();
+            registers_changed = true;
         }
 
         /// <summary>
@@ -103,7 +104,7 @@ namespace ZMonitor
         {
             try
             {
-                return registers.Single(x => x.Identifier == identifier);
+                return registers.FirstOrDefault(x => x.Identifier == identifier);
             }
             catch (Exception)
             {

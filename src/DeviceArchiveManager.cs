@@ -127,7 +127,8 @@ namespace ZMonitor
         /// <returns></returns>
         public static bool DeviceRegisterExist(string device_name, string register_identifier)
         {
-            CustomDeviceDescriptor desc=DeviceArchiveManager.OpenDevice(device_name);
+            // Looked up without OpenDevice, so the opened device stays the one being edited.
+            CustomDeviceDescriptor desc=device_list.SingleOrDefault(x => x.Name == device_name);
             if (desc==null) return false;
             DeviceRegisterDescriptor reg_desc = desc.GetRegisterDescriptor(register_identifier);
             
@@ -286,9 +287,13 @@ namespace ZMonitor
                     if (reader.ReadToFollowing("CustomDevices")) LoadFromXml(reader.ReadSubtree());
                     reader.Close();
                 }
+                catch (Exception)
+                {
+                    // A file that cannot be read or is not well-formed XML is skipped.
+                }
                 finally
                 {
-                    reader.Close();
+                    if (reader != null) reader.Close();
                 }
             }
         }

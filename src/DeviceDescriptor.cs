@@ -52,6 +52,7 @@ namespace ZMonitor
             address_min = desc.AddressRange[0];
             address_max = desc.AddressRange[1];
             config_section = desc.ConfigSection;
+            device_type = desc.DeviceType;
         }
         /// <summary>
         /// Type name

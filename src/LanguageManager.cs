@@ -178,6 +178,7 @@ namespace ZMonitor
                 catch (Exception)
                 {
                 }
+                rk.Close();
             }
         }
         /// <summary>
@@ -192,6 +193,7 @@ namespace ZMonitor
                 if (rk != null)
                 {
                     rk.SetValue("LANGUAGE", currentLanguage);
+                    rk.Close();
                 }
             }
         }

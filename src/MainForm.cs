@@ -230,10 +230,10 @@ namespace ZMonitor
 					this.treeView.Refresh();
 				}
 
-				// Opening or closing the network schedules a re-read after 2 s. In manual refresh
-				// mode the tick handler turns the timer off again, so this fires once. With an
-				// automatic rate selected, the timer keeps running at 2 s afterwards.
-				if(msg.StartsWith("OPEN_NETWORK")==true || msg.StartsWith("CLOSE_NETWORK")==true) 
+				// Opening or closing the network schedules a re-read after 2 s in manual refresh
+				// mode, where the tick handler turns the timer off again, so this fires once. An
+				// automatic rate keeps its own interval and re-reads anyway.
+				if((msg.StartsWith("OPEN_NETWORK")==true || msg.StartsWith("CLOSE_NETWORK")==true) && this.mSGMENUREFRESHMANToolStripMenuItem.Checked==true) 
 				{
 					timerRefresh.Interval=2000;
 					timerRefresh.Enabled=true;

@@ -165,8 +165,7 @@ namespace ZMonitor
         #region XML LOAD / SAVE
 
         /// <summary>
-        /// The finally block marks the project saved even if writing failed partway, and the file
-        /// may be left truncated.
+        /// The project is marked saved only when the whole file was written.
         /// </summary>
         public void ExportToXml(string filename, DataMonitor logManager)
         {
@@ -189,12 +188,13 @@ namespace ZMonitor
                     logManager.SaveToXml(xw);
                 
                 xw.WriteEndElement();
+                xw.Close();
+                saved = true;
             }
             finally
             {
                 if (xw != null)
                     xw.Close();
-                saved = true;
             }
         }
 
@@ -286,9 +286,8 @@ namespace ZMonitor
 
         public void ImportFromXmlString(string xmlcontent, ZBCommCallback comm_cb, out string import_error)
         {
-            // The text is encoded as ASCII, so any non-ASCII character in the content becomes '?'
-            // before parsing.
-            byte[] xmlbytes = Encoding.ASCII.GetBytes(xmlcontent);
+            // UTF-8, which the reader takes for a text without an encoding declaration.
+            byte[] xmlbytes = Encoding.UTF8.GetBytes(xmlcontent);
             MemoryStream stream = new MemoryStream(xmlbytes);
 
             ImportFromXmlStream(stream, comm_cb, null, out import_error);
@@ -296,18 +295,15 @@ namespace ZMonitor
 
         public void ImportFromXml(string fileName, ZBCommCallback comm_cb, out string import_error)
         {
-            // FileMode.Open requires an existing file. The stream is closed only on the normal
-            // path; if the import throws, the stream is not closed here.
-            FileStream fs = new FileStream(fileName, FileMode.Open);
-            ImportFromXmlStream(fs, comm_cb, null, out import_error);
-            fs.Close();
+            // FileMode.Open requires an existing file. The stream is closed even if the import throws.
+            using (FileStream fs = new FileStream(fileName, FileMode.Open))
+                ImportFromXmlStream(fs, comm_cb, null, out import_error);
         }
 
         public void ImportFromXml2(string fileName, ZBCommCallback comm_cb, ZMonitor.Logger.DataMonitor logManager, out string import_error)
         {
-            FileStream fs = new FileStream(fileName, FileMode.Open);
-            ImportFromXmlStream(fs, comm_cb, logManager, out import_error);
-            fs.Close();
+            using (FileStream fs = new FileStream(fileName, FileMode.Open))
+                ImportFromXmlStream(fs, comm_cb, logManager, out import_error);
         }
 
         /// <summary>
@@ -507,10 +503,11 @@ namespace ZMonitor
                         {
                             if (xr.Name == "node")
                             {
-                                // Leaving a top-level node sets cur_node to the project root's
-                                // parent. This matches the null used for top level only if the
-                                // root has no parent.
-                                cur_node = cur_node.Parent;
+                                // Leaving a top-level node sets cur_node to null, the top level,
+                                // as top-level nodes have no parent. A top-level node whose add
+                                // failed leaves cur_node null.
+                                if (cur_node != null)
+                                    cur_node = cur_node.Parent;
                             }
                             if (xr.Name == "root")
                             {

@@ -115,15 +115,20 @@ namespace ZMonitor.Tests
       <node device=""METER"" name=""Meter"" address=""50""><registers type=""2"" start=""0"" num=""1"" values=""2A00"" /></node>
     </node>
   </node>
+  <node device=""NO_SUCH_TYPE"" name=""Ghost"" address=""9""><registers type=""2"" start=""0"" num=""1"" values=""0100"" /></node>
   <node device=""GW_RTU_TCP"" name=""South"" address=""1"" connection=""HOST=127.0.0.1 PORT=5021 "">
     <monitor id=""2_14"" name=""South temperature"" min="""" max="""" />
   </node>
   <CustomDevices><device name=""METER""><register address=""0"" type=""2"" description=""Flow"" /></device></CustomDevices>
 </project>");
             UI.AnswerFileDialog(file);
+            List<string> messages = new List<string>();
+            UI.AnswerMessageBox("OK", messages);
             UI.Click(form, "mSGMENUOPENToolStripMenuItem_Click");
             File.Delete(file);
 
+            // The node of an unknown type is reported and skipped; the gateway after it still loads.
+            Assert.StartsWith("ERROR device=NO_SUCH_TYPE, address=9", messages.Single());
             Assert.Equal(new[] { "North", "Bridge", "Meter", "South" }, Below(tree.Nodes["root"]).Select(n => n.Text));
             Assert.True(root.Children.All(g => g.Value.CommOK));
             Assert.Equal(42, root.Children[0].Children[0].Children[0].Value.GetRegisterByID("2_0").Value);
@@ -183,10 +188,11 @@ namespace ZMonitor.Tests
         }
 
         [Fact]
-        public void ReloadTakesDeviceTypesFromTheSharedFolder()
+        public void ReloadTakesDeviceTypesFromTheSharedFolderSkippingABrokenFile()
         {
             string dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "ZMonitor");
-            string good = Path.Combine(dir, "zmon-test-types.config");
+            string good = Path.Combine(dir, "zmon-test-types.config"), bad = Path.Combine(dir, "zmon-test-broken.config");
+            File.WriteAllText(bad, "not xml <");
             File.WriteAllText(good, "<configuration><CustomDevices><device name=\"TANK_LEVEL\">"
                 + "<register address=\"0\" type=\"2\" description=\"Level\" /></device></CustomDevices></configuration>");
             try
@@ -196,6 +202,7 @@ namespace ZMonitor.Tests
             finally
             {
                 File.Delete(good);
+                File.Delete(bad);
             }
             Assert.Equal(new[] { "Level" }, DeviceArchiveManager.OpenDevice("TANK_LEVEL").RegistersDescriptors.Select(r => r.Description));
         }
