@@ -1,8 +1,10 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net.Sockets;
+using System.Threading;
 using Modbus;
 using Xunit;
 using ZMonitor.Core;
@@ -68,19 +70,30 @@ namespace ZMonitor.Tests
             DataMonitor dm = new DataMonitor(root, null);
             string file = Path.Combine(Path.GetTempPath(), "zmonitor-core-test.csv");
             File.Delete(file);
-            dm.Start(false, true, file);
-            ctx.RunUntil("END#");
-            dm.Write();
-            dm.Stop();
-            string[] lines = File.ReadAllLines(file);
-            Assert.EndsWith(";215;100000", lines[1]);
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            // a culture whose date separator is not a slash
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                dm.Start(false, true, file);
+                ctx.RunUntil("END#");
+                dm.Write();
+                dm.Stop();
+                string[] lines = File.ReadAllLines(file);
+                Assert.EndsWith(";215;100000", lines[1]);
 
-            // started again with the same entries (a header beyond ASCII), the log keeps its rows
-            DataMonitor again = new DataMonitor(root, null);
-            again.Start(true, true, file);
-            again.Stop();
-            ctx.RunUntil("END#");
-            Assert.Equal(lines, File.ReadAllLines(file));
+                // started again with the same entries (a header beyond ASCII), the log keeps its rows and reads them back
+                DataMonitor again = new DataMonitor(root, null);
+                again.Start(true, true, file);
+                Assert.Equal(1, again.DataEntryTable.Rows.Count);
+                again.Stop();
+                ctx.RunUntil("END#");
+                Assert.Equal(lines, File.ReadAllLines(file));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         [Fact]

@@ -129,7 +129,8 @@ namespace ZMonitor.Tests
             ZBDevice gw = AddDevice("GW_TCP", "1");
             ZBDevice end = AddDevice("END_DEVICE", "18");
             Log(gw, "TEMPERATURE", "gw");
-            Log(end, "ANALOG_INPUT1", "end");
+            // two entries of one name still get a value each
+            Log(end, "ANALOG_INPUT1", "gw");
             string file = TempFile(".csv");
             try
             {
@@ -310,6 +311,10 @@ namespace ZMonitor.Tests
                 // The timed send, every hour at the least, comes here after two seconds.
                 DateTimeEvents.CustomPeriod = TimeSpan.FromSeconds(2);
                 UI.Pump(() => line("FTP ") != null && line("E-mail Timed") != null);
+                // With the FTP server refusing, the file that the e-mail sent still goes.
+                ZMonitor.Logger.ConfigManager.FtpConfig = new FtpConfig { server = "127.0.0.1", port = 2122 };
+                UI.Pump(() => debug.Items.Cast<string>().Any(l => l.StartsWith("FTP ") && l.Contains(": ERROR"))
+                    && Directory.GetFiles(folder, "*.csv").Length == 0);
                 UI.Click(form, "toolStripButtonMonitorStop_Click");
 
                 Assert.Contains(": OK", line("E-mail OutOfRange"));

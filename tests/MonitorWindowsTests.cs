@@ -90,7 +90,7 @@ namespace ZMonitor.Tests
         }
 
         [Fact]
-        public void GraphDrawsTheSeriesShownAtStartUntilTheLegendHidesIt()
+        public void GraphDrawsTheSeriesShownAtStartUntilTheLegendHidesItAndKeepsItsAxisSetting()
         {
             Log("TEMPERATURE");
             StartAndRead();
@@ -98,6 +98,7 @@ namespace ZMonitor.Tests
             Thread.Sleep(100);
             monitor.Write();
             Color colour = monitor.DataEntries.Single().DataColorOnGraph;
+            monitor.DataEntries.Single().IsAxisVisibleOnGraph = false;
 
             using (Monitor3Form form = new Monitor3Form(monitor))
             {
@@ -108,7 +109,9 @@ namespace ZMonitor.Tests
                 Find<GraphLegendControl>(form).Controls.OfType<CheckBox>().Single().Checked = false;
 
                 Assert.Equal(0, SeriesPixels(graph, colour));
+                form.Close();
             }
+            Assert.False(monitor.DataEntries.Single().IsAxisVisibleOnGraph);
         }
     }
 }

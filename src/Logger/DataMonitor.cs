@@ -51,6 +51,9 @@ namespace ZMonitor.Logger
 
         /// <summary>Temporary filename in case of timed send</summary>
         private String tmpFile;
+        /// <summary>Sends of tmpFile still to reply, and whether one of them succeeded</summary>
+        private int tmpSends;
+        private bool tmpSent;
 
 		private Int32 interval_sec;
 
@@ -82,15 +85,15 @@ namespace ZMonitor.Logger
 			dataTable.Columns.Add("DATETIME", typeof(DateTime));
 			foreach (String col in DataEntriesNameList)
 			{
-                // A duplicate entry name makes Columns.Add throw; that entry gets no column of its
-                // own and the rest are still added.
+                // A duplicate entry name makes Columns.Add throw; that entry then gets a column of a
+                // generated name, so a row still has one value per entry.
                 try
                 {
                     dataTable.Columns.Add(col, typeof(double));
                 }
                 catch(Exception ex)
                 {
-
+                    dataTable.Columns.Add(null, typeof(double));
                 }
 			}
 			accessMutex.ReleaseMutex();
@@ -329,14 +332,20 @@ namespace ZMonitor.Logger
 
 		private void SendTimedCallback(string msg)
 		{
-			// The temporary file is deleted only after a reply starting with "OK"; after a failure
-			// it stays on disk and only the reference is cleared.
-			if (tmpFile != null && msg.StartsWith("OK"))
+			lock (this)
 			{
-				WriteDebugFile("Delete file " + tmpFile);
-				File.Delete(tmpFile);
+				// The temporary file is deleted after the last reply of its sends if one of them
+				// started with "OK"; when every send failed it stays on disk.
+				tmpSent |= msg.StartsWith("OK");
+				if (--tmpSends > 0)
+					return;
+				if (tmpFile != null && tmpSent)
+				{
+					WriteDebugFile("Delete file " + tmpFile);
+					File.Delete(tmpFile);
+				}
+				tmpFile = null;
 			}
-			tmpFile = null;
 		}
 
 		/// <summary>
@@ -349,11 +358,16 @@ namespace ZMonitor.Logger
 				// Writes a file with the rows from the last period before the newest sample, not
 				// before the current time.
 				String file = WriteToFile(DateTimeEvents.CustomPeriod);
+				lock (this)
+				{
+					tmpSends = (DataMonitorConfig.send_timed_to_ftp ? 1 : 0) + (DataMonitorConfig.send_timed_to_users ? 1 : 0);
+					tmpSent = false;
+				}
 				if (DataMonitorConfig.send_timed_to_ftp && File.Exists(file))
 				{
 					WriteDebugFile("File created [" + file + "]: send via ftp");
-					// When both FTP and e-mail are on, both callbacks share tmpFile, and the first
-					// "OK" reply deletes the file.
+					// When both FTP and e-mail are on, both callbacks share tmpFile, and the last
+					// reply deletes the file.
 					tmpFile = file;
 					dataEventsManager.SendFtp(file,SendTimedCallback);
 				}
@@ -442,9 +456,9 @@ namespace ZMonitor.Logger
 					}
 					catch (OutOfMemoryException dummyEx)
 					{
-						accessMutex.ReleaseMutex();
-						for (int i = 0; i < 10000 && i < dataTable.Rows.Count; i++)
-							dataTable.Rows.RemoveAt(i);
+						// The oldest rows go, still under the mutex that finally releases.
+						for (int i = 0; i < 10000 && dataTable.Rows.Count > 0; i++)
+							dataTable.Rows.RemoveAt(0);
 					}
 					catch (Exception e)
 					{
@@ -541,7 +555,7 @@ namespace ZMonitor.Logger
 				sw = new StreamWriter(path, true, Encoding.ASCII);
 				// Each debug line starts with a timestamp and the file is opened in append mode,
 				// so the text builds up across runs.
-				sw.Write(DateTime.Now.ToString("dd/MM/yyyy hh:mm:ss") + "     ");
+				sw.Write(DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss") + "     ");
 				sw.WriteLine(text);
 			}
 			catch (Exception ex)

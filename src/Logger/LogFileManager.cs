@@ -141,7 +141,8 @@ public class LogFileManager
             sw = new StreamWriter(logFile.Open(FileMode.Append, FileAccess.Write), Encoding.ASCII);
 			sw.AutoFlush = true;
 			StringBuilder sb = new StringBuilder("");
-			String dt = ((DateTime)data[0]).ToString(DateTimeFormat);
+			// Invariant, as ReadLogLineTime parses it: '/' stays a slash whatever the culture.
+			String dt = ((DateTime)data[0]).ToString(DateTimeFormat, CultureInfo.InvariantCulture);
 			sb.Append(dt);
             for (int i = 1; i < data.Length; i++)
             {
@@ -265,6 +266,7 @@ public class LogFileManager
                     while (str != null)
                     {
                         str = streamReader.ReadLine(); // Read next line
+                        if (str == null) break; // end of file
                         string[] values = str.Split(';');
 						
 						DateTime time;

@@ -383,6 +383,7 @@ namespace ZMonitor.Logger
             {
                 Color c = graphs_colors[i];
                 GraphObject go = new GraphObject(graphs_id[i], titles[i], graphs_colors[i], graphs_visible[i]);
+                go.axisvisible = axis_visible[i];
 
                 GraphObjects.Add(go);
 
