@@ -862,7 +862,15 @@ namespace ZMonitor
 			sf.Filter="ZMonitor Xml files (*.zmx)|*.zmx|All files (*.*)|*.*";
 			if(sf.ShowDialog(this)==DialogResult.OK) 
 			{
-				treeRoot.ExportToXml(sf.FileName,this.dataMonitorManager);
+				// A file that cannot be written is reported; the project stays to be saved.
+				try
+				{
+					treeRoot.ExportToXml(sf.FileName,this.dataMonitorManager);
+				}
+				catch(Exception ex)
+				{
+					MessageBox.Show(ex.Message,LanguageManager.Get("MSG_ERROR"));
+				}
 			}
 		}
 		

@@ -45,6 +45,8 @@ namespace ZMonitor.Logger
             CanCheckRanges = true;
             UID = next_uid++;
             DataColorOnGraph = palette[UID % palette.Length];
+            // As the graph's series: a shown series has its value axis.
+            IsAxisVisibleOnGraph = true;
             period_start = DateTime.MinValue;
         }
 
