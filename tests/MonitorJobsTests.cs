@@ -311,7 +311,7 @@ namespace ZMonitor.Tests
                 // The timed send, every hour at the least, comes here after two seconds.
                 DateTimeEvents.CustomPeriod = TimeSpan.FromSeconds(2);
                 UI.Pump(() => line("FTP ") != null && line("E-mail Timed") != null);
-                // With the FTP server refusing, the file that the e-mail sent still goes.
+                // With the FTP server refusing, the file that the e-mail sent is still deleted.
                 ZMonitor.Logger.ConfigManager.FtpConfig = new FtpConfig { server = "127.0.0.1", port = 2122 };
                 UI.Pump(() => debug.Items.Cast<string>().Any(l => l.StartsWith("FTP ") && l.Contains(": ERROR"))
                     && Directory.GetFiles(folder, "*.csv").Length == 0);
