@@ -214,7 +214,7 @@ namespace ZMonitor.Core
                     string error_string = state_string.Substring( state_string.IndexOf( '#' ) + 1 );
                     // Error text after the first '#' is parsed as config-style key/value pairs; a
                     // missing ERROR_NUM leaves the error at 0.
-                    last_comm_error = Utility.GetConfigIntValue( error_string, "ERROR_NUM", (int)0 );
+                    last_comm_error = Utility.GetConfigIntValue( error_string, "ERROR_NUM", 0 );
                     last_error_string = Utility.GetConfigStringValue( error_string, "ERROR_TEXT", "" );
                 }
                 if( state_string.StartsWith( "END#" ) )
@@ -529,7 +529,7 @@ namespace ZMonitor.Core
 
         public bool NetworkOpen
         {
-            get { return (GetValue( "NETWORK_OPEN" ) != 0) ? true : false ; }
+            get { return (GetValue( "NETWORK_OPEN" ) != 0); }
         }
 
         public CommandDescriptor[] AdditionalCommands { get { return additional_commands; } }
@@ -562,7 +562,7 @@ namespace ZMonitor.Core
 
         public override byte AllowedChildren
         {
-            get { return (byte)0; }
+            get { return 0; }
         }
 
         public override DeviceDescriptor Descriptor
