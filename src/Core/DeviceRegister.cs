@@ -129,7 +129,7 @@ namespace ZMonitor.Core
         {
             get
             {
-                return (data != 0) ? true : false;
+                return (data != 0);
             }
             set
             {
@@ -973,7 +973,7 @@ namespace ZMonitor.Core
                         DeviceRegister HighRegister = owner_device.GetRegisterByAddr(Descriptor.Type, Descriptor.LongDataSecondRegisterAddress);
                         if (HighRegister != null)
                         {
-                            uint RegistersValue=(uint)pending_data;
+                            uint RegistersValue=pending_data;
                             // The low word is in pending_data and the partner's word is shifted
                             // into bits 16–31. Example: low 0x0001 and partner 0x0002 give
                             // 0x00020001 = 131073.
