@@ -489,12 +489,12 @@ namespace ZMonitor.Core
         {
             // Bit 0 of NetFunction wins over bit 1: a value of 3 is a GATEWAY, 2 is a ZB_BRIDGE, 0
             // a plain device.
-            get { return ( (descriptor.NetFunction & 1) == 1 ) ? DeviceClassEnum.GATEWAY : ( ( (descriptor.NetFunction & 2) == 2 ) ? DeviceClassEnum.ZB_BRIDGE : DeviceClassEnum.ZB_DEVICE ); }
+            get { return ( (descriptor.NetFunction & (byte)Definitions.NetworkFunction.GATEWAY) == (byte)Definitions.NetworkFunction.GATEWAY ) ? DeviceClassEnum.GATEWAY : ( ( (descriptor.NetFunction & (byte)Definitions.NetworkFunction.BRIDGE) == (byte)Definitions.NetworkFunction.BRIDGE ) ? DeviceClassEnum.ZB_BRIDGE : DeviceClassEnum.ZB_DEVICE ); }
         }
 
         public override byte AllowedChildren
         {
-            get { return ( (descriptor.NetFunction & 1) == 1 ) ? (byte)14 : ( (descriptor.NetFunction & 2) == 2 ) ? (byte) 128 : (byte) 0 ; }
+            get { return ( (descriptor.NetFunction & (byte)Definitions.NetworkFunction.GATEWAY) == (byte)Definitions.NetworkFunction.GATEWAY ) ? (byte)14 : ( (descriptor.NetFunction & (byte)Definitions.NetworkFunction.BRIDGE) == (byte)Definitions.NetworkFunction.BRIDGE ) ? Config.CommLibrary.USER_MODBUS_RTU : (byte) 0 ; }
         }
 
         public override DeviceDescriptor Descriptor
