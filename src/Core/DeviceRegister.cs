@@ -322,9 +322,9 @@ namespace ZMonitor.Core
                     // The high half of a doubled register has no entries of its own. Its log
                     // entries live on the register at LongDataSecondRegisterAddress, so reads and
                     // writes go there.
-                    DeviceRegister HighRegister = owner_device.GetRegisterByAddr(Descriptor.Type, Descriptor.LongDataSecondRegisterAddress);
-                    if (HighRegister != null)
-                        return HighRegister.LogDataEntries;
+                    DeviceRegister LowRegister = owner_device.GetRegisterByAddr(Descriptor.Type, Descriptor.LongDataSecondRegisterAddress);
+                    if (LowRegister != null)
+                        return LowRegister.LogDataEntries;
                 }
                 return logEntries;                
             }
@@ -792,9 +792,9 @@ namespace ZMonitor.Core
                     // Both halves of a doubled register are kept with the same Logged flag.
                     if (descriptor.IsDoubledRegister)
                     {
-                        DeviceRegister HighRegister = owner_device.GetRegisterByAddr(Descriptor.Type, Descriptor.LongDataSecondRegisterAddress);
-                        if (HighRegister != null)
-                            HighRegister.Logged = value;
+                        DeviceRegister PartnerRegister = owner_device.GetRegisterByAddr(Descriptor.Type, Descriptor.LongDataSecondRegisterAddress);
+                        if (PartnerRegister != null)
+                            PartnerRegister.Logged = value;
                     }
                 }                
             }
@@ -855,9 +855,9 @@ namespace ZMonitor.Core
                     {
                         // The partner's LogValue depends on this register's word as well, so its
                         // binding is refreshed too.
-                        DeviceRegister HighRegister = owner_device.GetRegisterByAddr(Descriptor.Type, Descriptor.LongDataSecondRegisterAddress);
-                        if (HighRegister != null)
-                            HighRegister.NotifyPropertyChanged ("LogValue");
+                        DeviceRegister PartnerRegister = owner_device.GetRegisterByAddr(Descriptor.Type, Descriptor.LongDataSecondRegisterAddress);
+                        if (PartnerRegister != null)
+                            PartnerRegister.NotifyPropertyChanged ("LogValue");
                     }
                 }
             }
