@@ -399,8 +399,8 @@ namespace ZMonitor.Core
         // ---------- logger support ----------
         public DeviceRegister[] GetLoggedRegisters()
         {
-            var ll = from r in registers where r.Logged == true select r;
-            return ll.ToArray();
+            var logged = from r in registers where r.Logged == true select r;
+            return logged.ToArray();
         }
 
         public void ReadLoggedRegisters( string ui_msg)
