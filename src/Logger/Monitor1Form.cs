@@ -26,7 +26,7 @@ namespace ZMonitor.Logger
             monitorManager = dataM;
             UpdateTextUI(false);
             NewDataWriteEvent(null);
-            monitorManager.WriteCallback = (DataMonitorWriteCallback)NewDataWriteEvent;
+            monitorManager.WriteCallback = NewDataWriteEvent;
         }
 
         protected override void OnClosed(EventArgs e)

@@ -21,7 +21,7 @@ namespace ZMonitor.Logger
             InitializeComponent();
             monitorManager = dataM;
             NewDataWriteEvent(null);
-            monitorManager.WriteCallback = (DataMonitorWriteCallback)NewDataWriteEvent;
+            monitorManager.WriteCallback = NewDataWriteEvent;
         }
 
         protected override void OnClosed(EventArgs e)

@@ -42,7 +42,7 @@ namespace ZMonitor.Logger
             monitorManager = dataM;
             // The period list must be filled before its SelectedValue can be restored.
             UpdateTextUI(false);
-            monitorManager.WriteCallback = (DataMonitorWriteCallback)NewDataWriteEvent;
+            monitorManager.WriteCallback = NewDataWriteEvent;
 
             cbPeriod.SelectedValue = monitorManager.displayedPeriod;
             dtpToTime.Value = monitorManager.displayedToDate;
@@ -381,7 +381,6 @@ namespace ZMonitor.Logger
             // The arrays run in parallel with titles and must be at least as long.
             for (int i = 0; i < titles.Length; i++)
             {
-                Color c = graphs_colors[i];
                 GraphObject go = new GraphObject(graphs_id[i], titles[i], graphs_colors[i], graphs_visible[i]);
                 go.axisvisible = axis_visible[i];
 
