@@ -203,7 +203,7 @@ public class LogFileManager
 				{
 					ret = true;
 					logFileInfo = new LogFileInfo();
-					logFileInfo.columns = str.Split(';').ToArray();
+					logFileInfo.columns = str.Split(';');
 					str = streamReader.ReadLine(); // Read first line
 					if (str != null)
 					{
