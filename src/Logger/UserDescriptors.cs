@@ -83,13 +83,13 @@ namespace ZMonitor.Logger
 		/// <summary>
 		/// Remove an element
 		/// </summary>
-		/// <param name="url">User descriptor</param>
-		public void Remove(UserDescriptorElement url)
+		/// <param name="user">User descriptor</param>
+		public void Remove(UserDescriptorElement user)
 		{
 			// Removal goes through the key, so an element not held by this collection is ignored
 			// rather than removing a different user that shares its Name.
-			if (BaseIndexOf(url) >= 0)
-				BaseRemove(url.Name);
+			if (BaseIndexOf(user) >= 0)
+				BaseRemove(user.Name);
 		}
 
 		/// <summary>
