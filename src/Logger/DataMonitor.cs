@@ -606,8 +606,8 @@ namespace ZMonitor.Logger
 							{
 								// An empty or missing file attribute starts the monitor with no
 								// log file; it always starts in append mode.
-								bool file_exists = (file != null && file.Length > 0);
-								Start(true, file_exists, file);
+								bool file_given = (file != null && file.Length > 0);
+								Start(true, file_given, file);
 							}
 						}
 					}
