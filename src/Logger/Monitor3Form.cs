@@ -243,15 +243,15 @@ namespace ZMonitor.Logger
             {
                 // This steps the window end back one period but clamps it, so the window start is
                 // never earlier than FirstDate.
-                DateTime now = (dtpToTime.Value) - GetTimeSpan((DataMonitor.DISPLAY_MONITOR_TIME_PERIOD)cbPeriod.SelectedValue);
+                DateTime toTime = (dtpToTime.Value) - GetTimeSpan((DataMonitor.DISPLAY_MONITOR_TIME_PERIOD)cbPeriod.SelectedValue);
                 // For example, with DAY and FirstDate at 10:00, the earliest allowed end is 10:00
                 // on the following day.
-                if ((now - GetTimeSpan((DataMonitor.DISPLAY_MONITOR_TIME_PERIOD)cbPeriod.SelectedValue)) < monitorManager.FirstDate)
+                if ((toTime - GetTimeSpan((DataMonitor.DISPLAY_MONITOR_TIME_PERIOD)cbPeriod.SelectedValue)) < monitorManager.FirstDate)
                 {
-                    now = monitorManager.FirstDate + GetTimeSpan((DataMonitor.DISPLAY_MONITOR_TIME_PERIOD)cbPeriod.SelectedValue);
+                    toTime = monitorManager.FirstDate + GetTimeSpan((DataMonitor.DISPLAY_MONITOR_TIME_PERIOD)cbPeriod.SelectedValue);
                 }
 
-                dtpToTime.Value = now;
+                dtpToTime.Value = toTime;
             }
         }
 
@@ -259,14 +259,14 @@ namespace ZMonitor.Logger
         {
             if (panelDateTimeFilter.Enabled == true)
             {
-                DateTime now = dtpToTime.Value + GetTimeSpan((DataMonitor.DISPLAY_MONITOR_TIME_PERIOD)cbPeriod.SelectedValue);
+                DateTime toTime = dtpToTime.Value + GetTimeSpan((DataMonitor.DISPLAY_MONITOR_TIME_PERIOD)cbPeriod.SelectedValue);
                 // This stops at LastDate, so the window never runs past the newest record.
-                if (now > monitorManager.LastDate)
+                if (toTime > monitorManager.LastDate)
                 {
-                    now = monitorManager.LastDate;
+                    toTime = monitorManager.LastDate;
                 }
 
-                dtpToTime.Value = now;
+                dtpToTime.Value = toTime;
             }
         }
 
@@ -639,13 +639,13 @@ namespace ZMonitor.Logger
         public bool enabled = true, axisvisible = true;
         public Color color;
 
-        public GraphObject(int i, string n, Color c, bool en)
+        public GraphObject(int id, string name, Color color, bool enabled)
         {
-            this.id = i;
-            this.name = n;
-            this.color = c;
+            this.id = id;
+            this.name = name;
+            this.color = color;
 
-            this.enabled = en;
+            this.enabled = enabled;
         }
     }
 }
