@@ -19,8 +19,7 @@ namespace ZMonitor
         {
             get
             {
-                RegisterDescriptorCollection mea = (RegisterDescriptorCollection)base["Registers"];
-                return mea;
+                return (RegisterDescriptorCollection)base["Registers"];
             }
         }
 

@@ -19,8 +19,7 @@ namespace ZMonitor
         {
             get
             {
-                MessageDescriptorCollection mea = (MessageDescriptorCollection)base["Messages"];
-                return mea;
+                return (MessageDescriptorCollection)base["Messages"];
             }
         }
         #endregion

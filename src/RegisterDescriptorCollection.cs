@@ -38,8 +38,7 @@ namespace ZMonitor
 
         protected override object GetElementKey(ConfigurationElement element)
         {
-            int a = ((RegisterDescriptorElement)element).Type;
-            return a.ToString() + "_" + ((RegisterDescriptorElement)element).Address.ToString();
+            return ((RegisterDescriptorElement)element).Type.ToString() + "_" + ((RegisterDescriptorElement)element).Address.ToString();
         }
 
         #endregion

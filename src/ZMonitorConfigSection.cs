@@ -19,8 +19,7 @@ namespace ZMonitor
         {
             get
             {
-                DeviceDescriptorCollection mea = (DeviceDescriptorCollection)base["Devices"];
-                return mea;
+                return (DeviceDescriptorCollection)base["Devices"];
             }
         }
 
