@@ -23,7 +23,7 @@ namespace ZMonitor
         /// </summary>
         /// <param name="name"></param>
         public CustomDeviceDescriptor(string name)
-            : base(name, "", "", 0x80, 0, "", 1, 255, "", -1)
+            : base(name, "", "", Config.CommLibrary.USER_MODBUS_RTU, 0, "", 1, 255, "", -1)
         {
             registers = new List<DeviceRegisterDescriptor>();
             registers_changed = false;
@@ -33,7 +33,7 @@ namespace ZMonitor
         /// </summary>
         /// <param name="d"></param>
         public CustomDeviceDescriptor(CustomDeviceDescriptor d)
-            : base(d.Name, "", "", 0x80, 0, "", 1, 255, "", -1)
+            : base(d.Name, "", "", Config.CommLibrary.USER_MODBUS_RTU, 0, "", 1, 255, "", -1)
         {
             registers = d.registers;
             registers_changed = d.registers_changed;
