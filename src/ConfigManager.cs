@@ -212,44 +212,44 @@ namespace ZMonitor
             List<DeviceRegisterDescriptor> lst = null;
             try
             {
-                DeviceRegisterSection confZmonitor = GetConfig(device_section) as DeviceRegisterSection;
-                if (confZmonitor != null)
+                DeviceRegisterSection confDevice = GetConfig(device_section) as DeviceRegisterSection;
+                if (confDevice != null)
                 {
                     lst = new List<DeviceRegisterDescriptor>();
-                    for (int j = 0; j < confZmonitor.Registers.Count; j++)
+                    for (int j = 0; j < confDevice.Registers.Count; j++)
                     {
-                        lst.Add(new DeviceRegisterDescriptor(confZmonitor.Registers[j].Name, 
-                                                             confZmonitor.Registers[j].Address,
-                                                             confZmonitor.Registers[j].Type,
-                                                             confZmonitor.Registers[j].ShortDescription,
-                                                             confZmonitor.Registers[j].LongDescription,
-                                                             confZmonitor.Registers[j].Min,
-                                                             confZmonitor.Registers[j].Max,
-                                                             confZmonitor.Registers[j].BitSetText,
-                                                             confZmonitor.Registers[j].BitClrText,
-                                                             confZmonitor.Registers[j].DisplayFormat,
-                                                             confZmonitor.Registers[j].DoubleWordPart,
-                                                             confZmonitor.Registers[j].DoubleWordSecondRegister,
-                                                             confZmonitor.Registers[j].CounterMode));
+                        lst.Add(new DeviceRegisterDescriptor(confDevice.Registers[j].Name, 
+                                                             confDevice.Registers[j].Address,
+                                                             confDevice.Registers[j].Type,
+                                                             confDevice.Registers[j].ShortDescription,
+                                                             confDevice.Registers[j].LongDescription,
+                                                             confDevice.Registers[j].Min,
+                                                             confDevice.Registers[j].Max,
+                                                             confDevice.Registers[j].BitSetText,
+                                                             confDevice.Registers[j].BitClrText,
+                                                             confDevice.Registers[j].DisplayFormat,
+                                                             confDevice.Registers[j].DoubleWordPart,
+                                                             confDevice.Registers[j].DoubleWordSecondRegister,
+                                                             confDevice.Registers[j].CounterMode));
                         // Address 100 with RepeatToAddr 103 adds 101, 102 and 103 after 100, four
                         // entries in all. Each step passes the name and short description through
                         // Utility.IncrementNumTag once. A value not above Address adds nothing.
-                        if (confZmonitor.Registers[j].RepeatToAddr > 0)
+                        if (confDevice.Registers[j].RepeatToAddr > 0)
                         {
-                            string actual_name = confZmonitor.Registers[j].Name;
-                            string actual_descr = confZmonitor.Registers[j].ShortDescription;
-                            int actual_addr = confZmonitor.Registers[j].Address;
-                            while (++actual_addr <= confZmonitor.Registers[j].RepeatToAddr)
+                            string actual_name = confDevice.Registers[j].Name;
+                            string actual_descr = confDevice.Registers[j].ShortDescription;
+                            int actual_addr = confDevice.Registers[j].Address;
+                            while (++actual_addr <= confDevice.Registers[j].RepeatToAddr)
                             {
                                 actual_name = Utility.IncrementNumTag(actual_name);
                                 actual_descr = Utility.IncrementNumTag(actual_descr);
-                                lst.Add(new DeviceRegisterDescriptor(actual_name, actual_addr, confZmonitor.Registers[j].Type,
-                                                                     actual_descr, confZmonitor.Registers[j].LongDescription,
-                                                                     confZmonitor.Registers[j].Min, confZmonitor.Registers[j].Max,
-                                                                     confZmonitor.Registers[j].BitSetText, confZmonitor.Registers[j].BitClrText,
-                                                                     confZmonitor.Registers[j].DisplayFormat, confZmonitor.Registers[j].DoubleWordPart, 
-                                                                     confZmonitor.Registers[j].DoubleWordSecondRegister,
-                                                                     confZmonitor.Registers[j].CounterMode));
+                                lst.Add(new DeviceRegisterDescriptor(actual_name, actual_addr, confDevice.Registers[j].Type,
+                                                                     actual_descr, confDevice.Registers[j].LongDescription,
+                                                                     confDevice.Registers[j].Min, confDevice.Registers[j].Max,
+                                                                     confDevice.Registers[j].BitSetText, confDevice.Registers[j].BitClrText,
+                                                                     confDevice.Registers[j].DisplayFormat, confDevice.Registers[j].DoubleWordPart, 
+                                                                     confDevice.Registers[j].DoubleWordSecondRegister,
+                                                                     confDevice.Registers[j].CounterMode));
                             }
                         }
 
@@ -272,19 +272,19 @@ namespace ZMonitor
             CommandDescriptor[] comm = null;
             try
             {
-                DeviceRegisterSection confZmonitor = GetConfig(device_section) as DeviceRegisterSection;
-                if (confZmonitor != null)
+                DeviceRegisterSection confDevice = GetConfig(device_section) as DeviceRegisterSection;
+                if (confDevice != null)
                 {
-                    comm = new CommandDescriptor[confZmonitor.Commands.Count];
-                    for (int j = 0; j < confZmonitor.Commands.Count; j++)
+                    comm = new CommandDescriptor[confDevice.Commands.Count];
+                    for (int j = 0; j < confDevice.Commands.Count; j++)
                     {
-                        comm[j] = new CommandDescriptor(confZmonitor.Commands[j].Name,
-                                                        confZmonitor.Commands[j].Code,
-                                                        confZmonitor.Commands[j].Par1Text, 
-                                                        confZmonitor.Commands[j].Par2Text,
-                                                        confZmonitor.Commands[j].Par3Text,
-                                                        confZmonitor.Commands[j].Par4Text,
-                                                        confZmonitor.Commands[j].Par5Text);
+                        comm[j] = new CommandDescriptor(confDevice.Commands[j].Name,
+                                                        confDevice.Commands[j].Code,
+                                                        confDevice.Commands[j].Par1Text, 
+                                                        confDevice.Commands[j].Par2Text,
+                                                        confDevice.Commands[j].Par3Text,
+                                                        confDevice.Commands[j].Par4Text,
+                                                        confDevice.Commands[j].Par5Text);
                     }
                 }
             }
