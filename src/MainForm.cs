@@ -79,7 +79,7 @@ namespace ZMonitor
 				treeView.Root=treeRoot;
 				if(dataMonitorManager.IsRunning==true)
 				{
-					this.timerLog.Interval=(int)dataMonitorManager.TimerInterval_Sec*1000;
+					this.timerLog.Interval=dataMonitorManager.TimerInterval_Sec*1000;
 					this.timerLog.Enabled=true;
 					this.mSGTOOLLOGSTARTToolStripMenuItem.Text=LanguageManager.Get("MSG_MENU_MONITOR_STOP");
 					this.toolStripButtonMonitorPlay.Enabled=false;
@@ -178,7 +178,7 @@ namespace ZMonitor
 					// The bar keeps its default 0..100 range, so progress is scaled to a
 					// percentage. For example, N=3 and TOT=12 give 25. TOT falls back to 100 when
 					// absent, so a bare N reads as a percent.
-					this.toolStripProgressBar1.Value=(int)((n*100)/tot);
+					this.toolStripProgressBar1.Value=(n*100)/tot;
 					if(msg==string.Empty)
 						this.toolStripStatusLabelConnectionProgress.Text="";
 					else
@@ -268,13 +268,11 @@ namespace ZMonitor
 		{
 			// Every opener closes all children first, so at most one MDI child exists. A monitor
 			// window fails the cast, and null is returned.
-			DeviceParametersForm f;
 			if(MdiChildren.Length>0) 
 			{
 				try
 				{
-					 f=(DeviceParametersForm)MdiChildren[0];
-					 return f;
+					 return (DeviceParametersForm)MdiChildren[0];
 				}
 				catch(Exception){}
 			}
@@ -513,7 +511,7 @@ namespace ZMonitor
 			if(treeView.SelectedDevice==null)
 				allowed_class=(byte)DeviceClassEnum.GATEWAY;
 			else
-				allowed_class=(byte)treeView.SelectedDevice.AllowedChildren;
+				allowed_class=treeView.SelectedDevice.AllowedChildren;
 			
 			if(allowed_class!=0)
 			{
@@ -1177,7 +1175,7 @@ namespace ZMonitor
 			if(this.dataMonitorManager.LogFile!=null)
 				frm.LogFile=this.dataMonitorManager.LogFile.LogFileName;
 			// The dialog starts from the current timer. For example, 10000 ms shows 10 s.
-			frm.LogInterval=(int)this.timerLog.Interval/1000;
+			frm.LogInterval=this.timerLog.Interval/1000;
 			if(System.Windows.Forms.DialogResult.OK==frm.ShowDialog(this))
 			{
 				string new_headers=this.dataMonitorManager.DataEntriesTableHeaders;
