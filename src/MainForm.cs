@@ -520,7 +520,7 @@ namespace ZMonitor
 				if(ret==DialogResult.OK && nf.SelectedDeviceDescriptor!=null)
 				{
 					// Only a zero return from AddDevice continues to the icon update and read.
-					if(treeView.AddDevice(nf.SelectedDeviceDescriptor, nf.SelectedDeviceID,new ZMonitor.Core.ZBCommCallback(this.ZBCommOperationCallback))==0)
+					if(treeView.AddDevice(nf.SelectedDeviceDescriptor, nf.SelectedDeviceID,new ZMonitor.Core.ZBCommCallback(this.ZBCommOperationCallback))==Result.SUCCESS)
 					{
 						if(treeView.SelectedDevice != null) 
 						{
