@@ -16,11 +16,11 @@ namespace ZMonitor
 		private ZMonitor.Logger.DataEntryTreeView dataTreeView;
 		private string input_project_file;
 		
-		public MainForm(String open_project_fie) 
+		public MainForm(String open_project_file) 
 		{
 			InitializeComponent();
 			
-			input_project_file=open_project_fie;
+			input_project_file=open_project_file;
 			this.Size=new Size(1100,700);
 			
 			splitter1.SplitPosition=250;
@@ -639,10 +639,10 @@ namespace ZMonitor
 			switch (operation) 
 			{
 				case "GET_NETWORK":
-					ZBNetworkSettings set1;
-					if(ZBCommUtility.GetNetworkSettings(device,out set1)==Result.SUCCESS) 
+					ZBNetworkSettings network_settings;
+					if(ZBCommUtility.GetNetworkSettings(device,out network_settings)==Result.SUCCESS) 
 					{
-						DeviceNetworkSetForm nfrm=new DeviceNetworkSetForm(true,set1);
+						DeviceNetworkSetForm nfrm=new DeviceNetworkSetForm(true,network_settings);
 						nfrm.ShowDialog(this);
 					}
 					break;
@@ -653,8 +653,8 @@ namespace ZMonitor
 					if(ZBCommUtility.GetNetworkSettings(device,out set)==Result.SUCCESS) 
 					{
 						DeviceNetworkSetForm nfrm=new DeviceNetworkSetForm(false,set);
-						DialogResult res2= nfrm.ShowDialog(this);
-						if(res2==DialogResult.OK) 
+						DialogResult ret= nfrm.ShowDialog(this);
+						if(ret==DialogResult.OK) 
 						{
 							// Automatic mode lets the device choose the network. Otherwise the
 							// edited settings are sent.
@@ -690,7 +690,7 @@ namespace ZMonitor
 			}
 		}
 		
-		private void UpdateTextUI(bool ricorsive) 
+		private void UpdateTextUI(bool recursive) 
 		{
 			string ver=this.GetType().Assembly.GetName().Version.ToString();
 			this.Text="ZMonitor " + ver.Substring(0,ver.LastIndexOf('.'));
@@ -728,7 +728,7 @@ namespace ZMonitor
 			
 			// Only MdiChildren[0] is visited. Each cast below fails silently except the one
 			// matching the open form's type.
-			if(ricorsive==true)
+			if(recursive==true)
 			{
 				if(this.MdiChildren.Length>0) 
 				{
@@ -748,16 +748,16 @@ namespace ZMonitor
 					catch(Exception){}
 					try
 					{
-						ZMonitor.Logger.Monitor2Form m1;
-						m1=(ZMonitor.Logger.Monitor2Form)MdiChildren[0];
-						m1.UpdateTextUI(true);
+						ZMonitor.Logger.Monitor2Form m2;
+						m2=(ZMonitor.Logger.Monitor2Form)MdiChildren[0];
+						m2.UpdateTextUI(true);
 					}
 					catch(Exception){}
 					try
 					{
-						ZMonitor.Logger.Monitor3Form m1;
-						m1=(ZMonitor.Logger.Monitor3Form)MdiChildren[0];
-						m1.UpdateTextUI(true);
+						ZMonitor.Logger.Monitor3Form m3;
+						m3=(ZMonitor.Logger.Monitor3Form)MdiChildren[0];
+						m3.UpdateTextUI(true);
 					}
 					catch(Exception){}
 				}
@@ -1204,7 +1204,7 @@ namespace ZMonitor
 			this.toolStripButtonMonitorStop.Enabled=false;
 		}
 		
-		private void DataTreeViewNodeOperation(string operation,Object paramt) 
+		private void DataTreeViewNodeOperation(string operation,Object param) 
 		{
 			switch(operation) 
 			{
