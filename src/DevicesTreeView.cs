@@ -128,8 +128,7 @@ namespace ZMonitor
                 {
                     try
                     {
-                        TreeNode<ZBDevice> t = (TreeNode<ZBDevice>)treeView1.SelectedNode.Tag;
-                        return t;
+                        return (TreeNode<ZBDevice>)treeView1.SelectedNode.Tag;
                     }
                     catch (Exception)
                     {
@@ -653,8 +652,8 @@ namespace ZMonitor
 
                                     // If the Tag is not a device node, both items keep the enabled
                                     // state they had on the last right-click.
-                                    mSGTOOLCHANGECONFIGToolStripMenuItem.Enabled = (d.Value.DeviceClass == DeviceClassEnum.GATEWAY) ? true : false;
-                                    mSGTOOLNEWDEVICEToolStripMenuItem1.Enabled = (d.Value.AllowedChildren == 0) ? false : true;
+                                    mSGTOOLCHANGECONFIGToolStripMenuItem.Enabled = (d.Value.DeviceClass == DeviceClassEnum.GATEWAY);
+                                    mSGTOOLNEWDEVICEToolStripMenuItem1.Enabled = (d.Value.AllowedChildren != 0);
                                   
                                     
 
