@@ -137,10 +137,7 @@ namespace ZMonitor
             try
             {
                 TreeNode<ZBDevice> gw_node = parent_node.GetFirstLevelNode();
-                var qres = from dev_node in gw_node.Flatten()
-                            select dev_node;
-
-                foreach (var dev in qres)
+                foreach (var dev in gw_node.Flatten())
                 {
                     id_list.Add(dev.Address);
                 }
