@@ -359,9 +359,9 @@ namespace ZMonitor
                                 try
                                 {
                                     string error;
-                                    DeviceDescriptor temp = GetDeviceDescriptorByName(cur_node, desc_name, device_name, conn_config);
+                                    DeviceDescriptor desc = GetDeviceDescriptorByName(cur_node, desc_name, device_name, conn_config);
                                     
-                                    TreeNode<ZBDevice> new_node = AddNewDeviceToProject(cur_node, temp,
+                                    TreeNode<ZBDevice> new_node = AddNewDeviceToProject(cur_node, desc,
                                         Convert.ToByte(address), comm_cb, out error);
                                     // AddNewDeviceToProject returns the device's LastErrorText,
                                     // which is an empty string when there is nothing to report.
@@ -544,12 +544,12 @@ namespace ZMonitor
                 CustomDeviceDescriptor desc = DeviceArchiveManager.OpenDevice(desc_name);
                 if (desc != null)
                 {
-                    CustomDeviceDescriptor temp = new CustomDeviceDescriptor(desc);
+                    CustomDeviceDescriptor copy = new CustomDeviceDescriptor(desc);
                     if (short_name != null)
-                        temp.ShortName = short_name;
+                        copy.ShortName = short_name;
                     if (conn_config != null)
-                        temp.ConnectionConfig = conn_config;
-                    return temp;
+                        copy.ConnectionConfig = conn_config;
+                    return copy;
                 }
             }
             else
@@ -557,12 +557,12 @@ namespace ZMonitor
                 DeviceDescriptor desc = ConfigManager.FindDeviceDescriptorByname(desc_name);
                 if (desc != null)
                 {
-                    DeviceDescriptor temp = new DeviceDescriptor(desc);
+                    DeviceDescriptor copy = new DeviceDescriptor(desc);
                     if (short_name != null)
-                        temp.ShortName = short_name;
+                        copy.ShortName = short_name;
                     if (conn_config != null)
-                        temp.ConnectionConfig = conn_config;
-                    return temp;
+                        copy.ConnectionConfig = conn_config;
+                    return copy;
                 }
             }
 
