@@ -415,7 +415,7 @@ namespace ZMonitor
         private int GetNodeRxLevel(TreeNode n)
         {
 
-            int l = 0;
+            int level = 0;
 
             if ((this.show_rx_levels == true) && (n != null) && (n.Tag != null))
             {
@@ -427,23 +427,23 @@ namespace ZMonitor
 
                     if (val <= ConfigManager.RxLevelLimits[0])
                     {
-                        l = 1;
+                        level = 1;
                     }
                     else if (val <= ConfigManager.RxLevelLimits[1])
                     {
-                        l = 2;
+                        level = 2;
                     }
                     else if (val <= ConfigManager.RxLevelLimits[2])
                     {
-                        l = 3;
+                        level = 3;
                     }
                     else if (val <= ConfigManager.RxLevelLimits[3])
                     {
-                        l = 4;
+                        level = 4;
                     }
                     else
                     {
-                        l = 5;
+                        level = 5;
                     }
 
                 }
@@ -452,7 +452,7 @@ namespace ZMonitor
                 }
             }
 
-            return l;
+            return level;
         }
 
         #endregion
