@@ -73,7 +73,7 @@ namespace ZMonitor
 				// This import also restores the data monitor settings. If the monitor was saved as
 				// running, logging resumes at once. For example, TimerInterval_Sec=30 gives a
 				// 30000 ms interval.
-				treeRoot.ImportFromXml2(input_project_file,new ZMonitor.Core.ZBCommCallback(this.ZBCommOperationCallback),dataMonitorManager, out exc);
+				treeRoot.ImportFromXml(input_project_file,new ZMonitor.Core.ZBCommCallback(this.ZBCommOperationCallback),dataMonitorManager, out exc);
 				if(exc!="")
 					MessageBox.Show(exc);
 				treeView.Root=treeRoot;

@@ -297,7 +297,7 @@ namespace ZMonitor
                 ImportFromXmlStream(fs, comm_cb, null, out import_error);
         }
 
-        public void ImportFromXml2(string fileName, ZBCommCallback comm_cb, ZMonitor.Logger.DataMonitor logManager, out string import_error)
+        public void ImportFromXml(string fileName, ZBCommCallback comm_cb, ZMonitor.Logger.DataMonitor logManager, out string import_error)
         {
             using (FileStream fs = new FileStream(fileName, FileMode.Open))
                 ImportFromXmlStream(fs, comm_cb, logManager, out import_error);
