@@ -81,7 +81,7 @@ namespace ZMonitor.Logger
 
         public void SendEmail(List<string> users, string kind, string text, string attachment, EventsManagerCallback callback)
         {
-            // Files are read when the send is asked for: the caller deletes a file once one send of it succeeded.
+            // Files are read when the send is asked for: the caller deletes a file after the last reply of its sends, if one of them succeeded.
             byte[] data = attachment != null ? File.ReadAllBytes(attachment) : null;
             Run("E-mail " + kind, callback, delegate
             {
