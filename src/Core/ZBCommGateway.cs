@@ -377,11 +377,11 @@ namespace ZMonitor.Core
 
 			                                    if(r.callback != null)
 			                                    {
-                                                    synch_context.Post(r.callback, "DEBUGC#" + string.Format("MODBUS ERROR {0} ({1})", (int)modbus_master.Error, ((ModbusZMonitorError)modbus_master.Error).ToString()));
+                                                    synch_context.Post(r.callback, "DEBUGC#" + string.Format("MODBUS ERROR {0} ({1})", (int)modbus_master.Error, modbus_master.Error.ToString()));
 			                                    }
 			                                    if(r.callback != null)
 			                                    {
-			                                        synch_context.Post(r.callback, "ERROR#" + string.Format("ERROR_NUM={0} ERROR_TEXT=MSG_COMM_ERROR_{1} ", (int)modbus_master.Error, ((ModbusZMonitorError)modbus_master.Error).ToString())
+			                                        synch_context.Post(r.callback, "ERROR#" + string.Format("ERROR_NUM={0} ERROR_TEXT=MSG_COMM_ERROR_{1} ", (int)modbus_master.Error, modbus_master.Error.ToString())
 									                                                 + string.Format("MSG=MSG_COMM_READING DETAIL={0}", next_register));
 			                                    }
 			                                }
@@ -421,11 +421,11 @@ namespace ZMonitor.Core
 
 			                                    if(r.callback != null)
 			                                    {
-                                                    synch_context.Post(r.callback, "DEBUGC#" + string.Format("MODBUS ERROR {0} ({1})", (int)modbus_master.Error, ((ModbusZMonitorError)modbus_master.Error).ToString()));
+                                                    synch_context.Post(r.callback, "DEBUGC#" + string.Format("MODBUS ERROR {0} ({1})", (int)modbus_master.Error, modbus_master.Error.ToString()));
 			                                    }
 			                                    if(r.callback != null)
 			                                    {
-                                                    synch_context.Post(r.callback, "ERROR#" + string.Format("ERROR_NUM={0} ERROR_TEXT=MSG_COMM_ERROR_{1} ", (int)modbus_master.Error, ((ModbusZMonitorError)modbus_master.Error).ToString())
+                                                    synch_context.Post(r.callback, "ERROR#" + string.Format("ERROR_NUM={0} ERROR_TEXT=MSG_COMM_ERROR_{1} ", (int)modbus_master.Error, modbus_master.Error.ToString())
 									                                                 + string.Format("MSG=MSG_COMM_READING DETAIL={0}", next_register));
 			                                    }
 			                                }
@@ -465,11 +465,11 @@ namespace ZMonitor.Core
 
 			                                    if(r.callback != null)
 			                                    {
-                                                    synch_context.Post(r.callback, "DEBUGC#" + string.Format("MODBUS ERROR {0} ({1})", (int)modbus_master.Error, ((ModbusZMonitorError)modbus_master.Error).ToString()));
+                                                    synch_context.Post(r.callback, "DEBUGC#" + string.Format("MODBUS ERROR {0} ({1})", (int)modbus_master.Error, modbus_master.Error.ToString()));
 			                                    }
 			                                    if(r.callback != null)
 			                                    {
-                                                    synch_context.Post(r.callback, "ERROR#" + string.Format("ERROR_NUM={0} ERROR_TEXT=MSG_COMM_ERROR_{1} ", (int)modbus_master.Error, ((ModbusZMonitorError)modbus_master.Error).ToString())
+                                                    synch_context.Post(r.callback, "ERROR#" + string.Format("ERROR_NUM={0} ERROR_TEXT=MSG_COMM_ERROR_{1} ", (int)modbus_master.Error, modbus_master.Error.ToString())
 									                                                 + string.Format("MSG=MSG_COMM_READING DETAIL={0}", next_register));
 			                                    }
 			                                }
@@ -509,11 +509,11 @@ namespace ZMonitor.Core
 
 			                                    if(r.callback != null)
 			                                    {
-                                                    synch_context.Post(r.callback, "DEBUGC#" + string.Format("MODBUS ERROR {0} ({1})", (int)modbus_master.Error, ((ModbusZMonitorError)modbus_master.Error).ToString()));
+                                                    synch_context.Post(r.callback, "DEBUGC#" + string.Format("MODBUS ERROR {0} ({1})", (int)modbus_master.Error, modbus_master.Error.ToString()));
 			                                    }
 			                                    if(r.callback != null)
 			                                    {
-                                                    synch_context.Post(r.callback, "ERROR#" + string.Format("ERROR_NUM={0} ERROR_TEXT=MSG_COMM_ERROR_{1} ", (int)modbus_master.Error, ((ModbusZMonitorError)modbus_master.Error).ToString())
+                                                    synch_context.Post(r.callback, "ERROR#" + string.Format("ERROR_NUM={0} ERROR_TEXT=MSG_COMM_ERROR_{1} ", (int)modbus_master.Error, modbus_master.Error.ToString())
 									                                                 + string.Format("MSG=MSG_COMM_READING DETAIL={0}", next_register));
 			                                    }
 			                                }
@@ -545,7 +545,7 @@ namespace ZMonitor.Core
                                                 synch_context.Post(r.callback, string.Format("STEP#MSG=MSG_COMM_WRITING DETAIL={0} N={1} TOT={2}", next_register, index, r.registers.Length));
 			                                }
                                             // ---------------------------------------------------------------------                                            
-                                            modbus_master.WriteSingleCoil(r.slave_address, r.registers[index].Descriptor.Address, (r.registers[index].PendingData != 0) ? true : false);
+                                            modbus_master.WriteSingleCoil(r.slave_address, r.registers[index].Descriptor.Address, r.registers[index].PendingData != 0);
                                             // ---------------------------------------------------------------------
 			                                if(r.callback != null)                       
 			                                {
@@ -567,11 +567,11 @@ namespace ZMonitor.Core
 
 			                                    if(r.callback != null)
 			                                    {
-                                                    synch_context.Post(r.callback, "DEBUGC#" + string.Format("MODBUS ERROR {0} ({1})", (int)modbus_master.Error, ((ModbusZMonitorError)modbus_master.Error).ToString()));
+                                                    synch_context.Post(r.callback, "DEBUGC#" + string.Format("MODBUS ERROR {0} ({1})", (int)modbus_master.Error, modbus_master.Error.ToString()));
 			                                    }
 			                                    if(r.callback != null)
 			                                    {
-                                                    synch_context.Post(r.callback, "ERROR#" + string.Format("ERROR_NUM={0} ERROR_TEXT=MSG_COMM_ERROR_{1} ", (int)modbus_master.Error, ((ModbusZMonitorError)modbus_master.Error).ToString())
+                                                    synch_context.Post(r.callback, "ERROR#" + string.Format("ERROR_NUM={0} ERROR_TEXT=MSG_COMM_ERROR_{1} ", (int)modbus_master.Error, modbus_master.Error.ToString())
 									                                                 + string.Format("MSG=MSG_COMM_WRITING DETAIL={0}", next_register));
 			                                    }
 			                                }
@@ -606,11 +606,11 @@ namespace ZMonitor.Core
 
 			                                    if(r.callback != null)
 			                                    {
-                                                    synch_context.Post(r.callback, "DEBUGC#" + string.Format("MODBUS ERROR {0} ({1})", (int)modbus_master.Error, ((ModbusZMonitorError)modbus_master.Error).ToString()));
+                                                    synch_context.Post(r.callback, "DEBUGC#" + string.Format("MODBUS ERROR {0} ({1})", (int)modbus_master.Error, modbus_master.Error.ToString()));
 			                                    }
 			                                    if(r.callback != null)
 			                                    {
-                                                    synch_context.Post(r.callback, "ERROR#" + string.Format("ERROR_NUM={0} ERROR_TEXT=MSG_COMM_ERROR_{1} ", (int)modbus_master.Error, ((ModbusZMonitorError)modbus_master.Error).ToString())
+                                                    synch_context.Post(r.callback, "ERROR#" + string.Format("ERROR_NUM={0} ERROR_TEXT=MSG_COMM_ERROR_{1} ", (int)modbus_master.Error, modbus_master.Error.ToString())
 									                                                 + string.Format("MSG=MSG_COMM_WRITING DETAIL={0}", next_register));
 			                                    }
 			                                }
