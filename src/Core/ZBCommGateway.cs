@@ -348,7 +348,7 @@ namespace ZMonitor.Core
                                                 // registers handled so far.
                                                 synch_context.Post(r.callback, string.Format("STEP#MSG=MSG_COMM_READING DETAIL={0} N={1} TOT={2}", next_register, index, r.registers.Length));
 			                                }
-			                                bool[] dual_value = modbus_master.ReadDiscreteInputs(r.slave_address, start_address , num_reg);
+			                                bool[] input_status = modbus_master.ReadDiscreteInputs(r.slave_address, start_address , num_reg);
 			                                if(r.callback != null)                       
 			                                {
 			                                    synch_context.Post(r.callback, "DEBUGC#\\c" + modbus_master.QueryDetails + "\\0");
@@ -356,13 +356,13 @@ namespace ZMonitor.Core
 			                                // A null or short reply marks the whole block failed;
 			                                // values are only posted when every requested item
 			                                // came back.
-			                                if((dual_value != null) && (dual_value.Length >= num_reg))
+			                                if((input_status != null) && (input_status.Length >= num_reg))
 	  		                                {
 				                                for(int jndex=0; jndex<num_reg; jndex++)
 						                        {
 					                                // SetValue is posted rather than called so register
 					                                // objects are only updated on the UI thread.
-					                                synch_context.Post(r.registers[start_index + jndex].SetValue, dual_value[jndex]);
+					                                synch_context.Post(r.registers[start_index + jndex].SetValue, input_status[jndex]);
 						                        }  
 
 			                                    if(r.callback != null)
@@ -441,16 +441,16 @@ namespace ZMonitor.Core
 			                                {
 			                                    synch_context.Post(r.callback, string.Format("STEP#MSG=MSG_COMM_READING DETAIL={0} N={1} TOT={2}", next_register, index, r.registers.Length));
 			                                }
-			                                bool[] led_status = modbus_master.ReadCoils(r.slave_address, start_address, num_reg);
+			                                bool[] coil_status = modbus_master.ReadCoils(r.slave_address, start_address, num_reg);
 			                                if(r.callback != null)                       
 			                                {
 			                                    synch_context.Post(r.callback, "DEBUGC#\\c" + modbus_master.QueryDetails + "\\0");
 			                                }
-			                                if((led_status != null) && (led_status.Length >= num_reg))
+			                                if((coil_status != null) && (coil_status.Length >= num_reg))
 	  		                                {
 				                                for(int jndex=0; jndex<num_reg; jndex++)
 						                        {
-                                                    synch_context.Post(r.registers[start_index + jndex].SetValue, led_status[jndex]);
+                                                    synch_context.Post(r.registers[start_index + jndex].SetValue, coil_status[jndex]);
 						                        }  
 
 			                                    if(r.callback != null)
@@ -627,13 +627,13 @@ namespace ZMonitor.Core
 							synch_context.Post(r.callback, string.Format("END#MSG={0} REG_OK={1} REG_TOT={2}", r.callback_message, register_ok, r.registers.Length));
 						}
 					}
-                    catch (Exception cb)
+                    catch (Exception e)
 					{
 						// Exceptions from one request are reported and swallowed so the worker
 						// keeps serving later requests.
 						if(r.callback != null)
 						{
-							synch_context.Post(r.callback, "DEBUG#" + string.Format("ERROR: {0}", cb.Message));
+							synch_context.Post(r.callback, "DEBUG#" + string.Format("ERROR: {0}", e.Message));
 						}
 					}                   
 				}
